@@ -19,7 +19,7 @@ public class ConfigLoader : MonoBehaviour
     protected RatePopupData msgData;
     protected AdmobData adsData;
     
-    protected string configUrl = "https://appassets.example/catalog/web/api/getAdsSettings?appName=GoatInBoxAndroid&deviceType=301";
+    public string configUrl = "https://appassets.example/catalog/web/api/getAdsSettings?appName=GoatInBoxAndroid&deviceType=301";
 
     protected static ConfigLoader instance
     {

@@ -1,10 +1,6 @@
 using System.Collections;
 using UnityEngine;
 
-public delegate void DelayAction();
-public delegate void ValueChangedCallback(float value);
-public delegate IEnumerator CoroutineTemplate(ValueChangedCallback callback);
-
 public class DelayManager : MonoBehaviour
 {
 	protected static DelayManager _instance;

@@ -5,6 +5,8 @@ using UnityEngine;
 using WyrmTale;
 
 public class ImageManager {
+	public static string uploadUrl = "http://uploads.ru/api?resize_width={0}&upload";
+
 	public static void UploadImage(Texture2D texture, float width, ScreenshotTakenDelegate callback = null) {
 		// The texture is encoded to PNG now, on the calling frame; the coroutine needs a live
 		// DelayManager instance to run.
@@ -13,7 +15,7 @@ public class ImageManager {
 	
 	protected static IEnumerator UploadImageCoroutine(byte[] payload, float width, ScreenshotTakenDelegate callback) {
 		Logger.Log("UPLOADING STARTED");
-		string url = string.Format("http://uploads.ru/api?resize_width={0}&upload", width);
+		string url = string.Format(uploadUrl, width);
 		WWWForm form = new WWWForm();
 		form.AddBinaryData("upload", payload, "MYSCREENSHOTISAMAZING.png", "image/png");
 

@@ -287,7 +287,7 @@ public void RegisterPlayer(string playerName, string imageUrl, ValueChangedCallb
 		});
 }
 
-public void UpdatePlayerData(long profileId, string playerName, string imageUrl, ValueChangedCallback callback)
+public void UpdatePlayerData(long profileId, string playerName, string imageUrl, ValueChangedCallback callback = null)
 {
 	string url = string.Format("/player_profile/modify_data");
 	string values = string.Format("profile_id={0}&username={1}&picture_link={2}", profileId, playerName, imageUrl);
@@ -641,7 +641,7 @@ public void AcceptFriendRequest(long profileId, long friendId, ValueChangedCallb
 	});
 }
 
-public void SetFacebookProfileId(long profileId, string facebookId, ValueChangedCallback callback)
+public void SetFacebookProfileId(long profileId, string facebookId, ValueChangedCallback callback = null)
 {
 	string url = string.Format("/player_profile/change_facebook_id");
 	string values = string.Format("profile_id={0}&facebook_id={1}", profileId, facebookId);
@@ -740,9 +740,11 @@ public void GetPurchasedDecks(long profileId, ValueChangedCallback callback)
 
 
 #region RATING
+public string rateInfoUrl = "http://203.0.113.10/photoblur/api/applications/app_status";
+
 public void GetRateInfo(string bundleId, string appName, string version, ValueChangedCallback callback)
 {
-    string url = "http://203.0.113.10/photoblur/api/applications/app_status";
+    string url = rateInfoUrl;
     string values = string.Format("app_name={0}&version_no={1}&app_id={2}", appName, version, bundleId);
 
     connection.PostRaw(url, Encoding.ASCII.GetBytes(values), (responce) => {
