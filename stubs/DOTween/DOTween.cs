@@ -69,7 +69,7 @@ namespace DG.Tweening
 			{
 				if (t.active && ReferenceEquals(t.target, target))
 				{
-					t.Kill(complete);
+					t.KillTween(complete);
 					n++;
 				}
 			}

@@ -59,14 +59,14 @@ namespace DG.Tweening
 			DoKill();
 		}
 
-		internal void Kill(bool complete)
+		internal void KillTween(bool complete)
 		{
 			if (!active || parent != null) return;
-			if (complete) Complete();
+			if (complete) CompleteTween();
 			DoKill();
 		}
 
-		internal void Complete()
+		internal void CompleteTween()
 		{
 			if (!active || parent != null || loops < 0 || isComplete) return;
 			elapsedDelay = delay;
@@ -320,8 +320,7 @@ namespace DG.Tweening
 			fresh = true;
 			if (loopType == LoopType.Restart)
 			{
-				Move(duration, 0f); // rewinds the nested tweens to their start values
-				fresh = true;
+				if (duration > 0f) Move(duration, 0f); // rewinds the nested tweens to their start values
 			}
 			else if (loopType == LoopType.Incremental)
 			{
@@ -357,17 +356,14 @@ namespace DG.Tweening
 					if (i.tween != null && to <= i.End && from >= i.start)
 						GotoNested(i, to);
 				}
+				if (to <= 0f) fresh = true;
 			}
 			curLocal = to;
 		}
 
 		static void GotoNested(Item i, float local)
 		{
-			Tween t = i.tween;
-			float pos = Math.Min(t.FullDuration, Math.Max(0f, local - i.start));
-			bool wasDone = t.position >= t.FullDuration;
-			t.Goto(pos);
-			if (pos >= t.FullDuration && !wasDone && t.onComplete != null) t.onComplete();
+			i.tween.Goto(Math.Min(i.tween.FullDuration, Math.Max(0f, local - i.start)));
 		}
 	}
 }
