@@ -178,7 +178,7 @@ public class GameController : MonoBehaviour
 			gameplay.OnSessionStarted(session);
 		}
 
-		int playedEvent = (int)GameEvent.GamePlayed;
+		int playedEvent = (int)GameEvent.SessionStarted;
 		Dictionary<string, object> playedEventData = new Dictionary<string, object>();
 		playedEventData.Add("sessionId", sessionId);
 		playedEventData.Add("gameMode", (int)session.data.mode);
@@ -405,6 +405,7 @@ public class GameController : MonoBehaviour
 		}
 		lobby.Show();
 		FavoritesDatabase.Init();
+		TextsDatabase.Init();
 		CurrencyManager.UpdateValues();
 
 		friendsManager.UpdateData();
@@ -519,6 +520,7 @@ public class GameController : MonoBehaviour
 		// A failed lobby entry drops the stored profile id, so the login screen starts a fresh
 		// registration or Facebook link.
 		PlayerPrefs.DeleteKey("ppid");
+		profileId = -1;
 		loginScreen.gameObject.SetActive(true);
 		loginScreen.ShowObjects();
 	}

@@ -390,20 +390,20 @@ public class Hand : MonoBehaviour
         }
     }
 
-    public void ChangeCardsAnimated(long[] ids, string[] names, bool canDrag, long[] newCards)
+    public void ChangeCardsAnimated(long[] ids, string[] names, bool isMovable = false, long[] newCards = null)
     {
         this.canDrag = false;
         canDragCards = false;
         canShowLikePanel = false;
         isTransitionInProgress = true;
         
-        for (int i = 0; i < newCards.Length; i++)
+        for (int i = 0; newCards != null && i < newCards.Length; i++)
         {
             // Ids are recorded without duplicates so UpdateCards can spawn them face down.
             if(!flippedCards.Contains(newCards[i]))
                 flippedCards.Add(newCards[i]);
         }
-        StartCoroutine(ChangeCardsCoroutine(ids, names, false, canDrag));
+        StartCoroutine(ChangeCardsCoroutine(ids, names, false, isMovable));
         SoundManager.PlaySound("ChangeCards");
     }
 

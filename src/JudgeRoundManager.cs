@@ -120,7 +120,7 @@ public class JudgeRoundManager : RoundManager
 			gameplay.hand.canDragCards = false;
 			gameplay.hand.canShowLikePanel = true;
 
-			const int ev = (int) GameEvent.JudgeChosen;
+			const int ev = (int) GameEvent.CardJudged;
 			var data = new Dictionary<string, System.Object>();
 
 			data.Add("cardId", answerId);

@@ -127,7 +127,7 @@ public class PlayerRoundManager : RoundManager
 
 			gameplay.PlayAnswer(answerId, roundNumber);
 
-			const int ev = (int) GameEvent.AnswerOption2;
+			const int ev = (int) GameEvent.CardPlayed;
 			var data = new Dictionary<string, System.Object>();
 
 			data.Add("cardId", answerId);

@@ -93,7 +93,7 @@ public class RoundManager
 		{
 			case RoundPhase.Answering:
 				StartAnswerPhase(roundNumber);
-				EventManager.OnEvent(GameEvent.RoundSwitchTo, new System.Collections.Generic.Dictionary<string, object>{
+				EventManager.OnEvent(GameEvent.PhaseChanged, new System.Collections.Generic.Dictionary<string, object>{
 					{ "phase", (int)RoundPhase.Answering },
 					{ "isJudge", isJudge() },
 				}, ((int)RoundPhase.Answering).ToString());
@@ -101,7 +101,7 @@ public class RoundManager
 
 			case RoundPhase.Judging:
 				StartJudgePhase(roundNumber);
-				EventManager.OnEvent(GameEvent.RoundSwitchTo, new System.Collections.Generic.Dictionary<string, object>{
+				EventManager.OnEvent(GameEvent.PhaseChanged, new System.Collections.Generic.Dictionary<string, object>{
 					{ "phase", (int)RoundPhase.Judging },
 					{ "isJudge", isJudge() },
 				}, ((int)RoundPhase.Judging).ToString());
@@ -111,7 +111,7 @@ public class RoundManager
 				StartAftermathPhase(roundNumber);
 				// In aftermath the timer follows the next round's data, see UpdateCurrentTime.
 				UpdateCurrentTime();
-				EventManager.OnEvent(GameEvent.RoundSwitchTo, new System.Collections.Generic.Dictionary<string, object>{
+				EventManager.OnEvent(GameEvent.PhaseChanged, new System.Collections.Generic.Dictionary<string, object>{
 					{ "phase", (int)RoundPhase.Aftermath },
 					{ "isJudge", isJudge() },
 				}, ((int)RoundPhase.Aftermath).ToString());
@@ -238,7 +238,7 @@ public class RoundManager
 		// Expects round data for roundNumber to exist.
 		float time = gameplay.GetRoundInfo(roundNumber).accurateTime;
 		if (time > 0f)
-			gameplay.sessionTimer.StartTimer(time);
+			gameplay.sessionTimer.StartTimer(time, OnTimeOut);
 	}
 	
 	public void UpdateCurrentTime()

@@ -29,7 +29,7 @@ public class ShareController : MonoBehaviour
     public static void Share(long question, long answer, string player)
     {
         Logger.Log("I SHARE " + new FavoritesEntry(question, answer) + " ; " + question + " / " + answer);
-        int eventType = (int)EventsType.Reaction_Share;
+        int eventType = (int)GameEvent.ItemShared;
         Dictionary<string, object> moreDetailedEvent = new Dictionary<string, object>();
         moreDetailedEvent.Add("questionId", question);
         moreDetailedEvent.Add("answerId", answer);

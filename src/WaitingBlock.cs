@@ -67,7 +67,7 @@ public class WaitingBlock : MonoBehaviour
         tips.Init();
     }
     
-    public void Show(bool waitForPlayers, bool showTips)
+    public void Show(bool waitForPlayers = false, bool showTips = false)
     {
         this.scaleTween.Kill();
         scaleTween = transform.DOScale(Vector3.one * this.scale, this.rotateTime);

@@ -100,9 +100,9 @@ namespace DG.Tweening
 		}
 
 		// Penner's ease curves, t in 0..1.
-		internal static float Evaluate(Ease ease, float t)
+		internal static float Evaluate(Ease ease, float t, float c1 = 1.70158f)
 		{
-			const float c1 = 1.70158f, c2 = c1 * 1.525f, c3 = c1 + 1f;
+			float c2 = c1 * 1.525f, c3 = c1 + 1f;
 			switch (ease)
 			{
 			case Ease.Linear: return t;

@@ -16,6 +16,7 @@ namespace DG.Tweening
 		internal int loops = 1; // -1: endless
 		internal LoopType loopType;
 		internal Ease ease;
+		public float easeOvershootOrAmplitude = 1.70158f;
 		internal bool isRelative;
 		internal bool active = true, isComplete;
 		internal Sequence parent;
@@ -111,7 +112,7 @@ namespace DG.Tweening
 			}
 			else if (loops > 0) k = loops - 1;
 			if (Backward(k)) t = 1f - t;
-			float e = DOTween.Evaluate(ease, t);
+			float e = DOTween.Evaluate(ease, t, easeOvershootOrAmplitude);
 			Apply(loopType == LoopType.Incremental ? k + e : e);
 			position = pos;
 		}

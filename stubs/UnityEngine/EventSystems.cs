@@ -18,7 +18,6 @@ namespace UnityEngine.EventSystems
 	{
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
-		public Vector2 position { get; set; }
 		// Pointer movement since the last event.
 		public Vector2 delta { get; set; }
 	}

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UI/media): Canvas and CanvasGroup; nothing is drawn.
 namespace UnityEngine
 {
+	[RequireComponent(typeof(RectTransform))]
 	public class Canvas : Behaviour
 	{
 		public int sortingOrder { get; set; }

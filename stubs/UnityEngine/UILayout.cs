@@ -24,6 +24,7 @@ namespace UnityEngine
 
 namespace UnityEngine.UI
 {
+	[RequireComponent(typeof(RectTransform))]
 	public abstract class LayoutGroup : UIBehaviour
 	{
 		public RectOffset padding { get; set; } = new RectOffset();
@@ -46,12 +47,14 @@ namespace UnityEngine.UI
 		public Vector2 cellSize { get; set; } = new Vector2(100f, 100f);
 	}
 
+	[RequireComponent(typeof(RectTransform))]
 	public class LayoutElement : UIBehaviour
 	{
 		// -1: not set.
 		public virtual float preferredHeight { get; set; } = -1f;
 	}
 
+	[RequireComponent(typeof(RectTransform))]
 	public class AspectRatioFitter : UIBehaviour
 	{
 		// Width divided by height.
@@ -68,6 +71,7 @@ namespace UnityEngine.UI
 	}
 
 	// The view is this object's rect; content is a child rect moved inside it.
+	[RequireComponent(typeof(RectTransform))]
 	public class ScrollRect : UIBehaviour
 	{
 		public RectTransform content { get; set; }

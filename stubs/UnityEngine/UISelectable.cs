@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UI/media): Selectable and Button; a click is onClick.Invoke().
+// Stand-in for the Unity engine (UI/media): Selectable, Button (a click is onClick.Invoke()) and InputField (typing is setting text).
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -17,5 +17,10 @@ namespace UnityEngine.UI
 		}
 
 		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+	}
+
+	public class InputField : Selectable
+	{
+		public string text { get; set; } = string.Empty;
 	}
 }

@@ -1,0 +1,8 @@
+/// <summary>
+/// One answer card of a deck.
+/// </summary>
+public class CardInfo
+{
+	public long id;
+	public string textEn;
+}
