@@ -7,7 +7,14 @@ namespace UnityEngine.UI
 	public class Selectable : UIBehaviour
 	{
 		public bool interactable { get; set; } = true;
-		public Graphic targetGraphic { get; set; }
+		Graphic target;
+
+		// A button made in the editor comes with its Image as the target graphic.
+		public Graphic targetGraphic
+		{
+			get { return target ?? (target = GetComponent<Graphic>() ?? gameObject.AddComponent<Image>()); }
+			set { target = value; }
+		}
 	}
 
 	public class Button : Selectable
