@@ -143,10 +143,13 @@ namespace Example
 			Vector3 start = camera.WorldToScreenPoint(cards[index].card.transform.position);
 			Vector3 end = camera.WorldToScreenPoint(scene.answers.area.transform.position);
 			Input.SetMouse(start, true);
+			Console.WriteLine("DEBUG drag " + start + " -> " + end + " card " + cards[index].card.transform.position + " state " + cards[index].card.cardState + " active " + cards[index].card.draggableCard.isActive + " transition " + scene.hand.isTransitionInProgress + " hits " + string.Join(",", scene.drag.CastRay().Select(o => o.name)));
 			Host.Step();
+			// Up out of the fan first, as a finger pulls a card, then across to the slot.
+			Vector3 up = new Vector3(start.x, end.y, start.z);
 			for (int i = 1; i <= 10; i++)
 			{
-				Input.SetMouse(start + (end - start) * (i / 10f), true);
+				Input.SetMouse(i <= 5 ? start + (up - start) * (i / 5f) : up + (end - up) * ((i - 5) / 5f), true);
 				Host.Step();
 			}
 			Input.SetMouse(end, false);
@@ -183,7 +186,7 @@ namespace Example
 			lock (lines)
 			{
 				for (int i = from; i < lines.Count; i++)
-					if (lines[i].Contains(text)) return i;
+					if (lines[i].Contains(text) && !lines[i].StartsWith("> ")) return i;
 				return -1;
 			}
 		}

@@ -33,7 +33,7 @@ namespace Example
 				}
 				catch (Exception e)
 				{
-					Console.WriteLine("Failed: " + line + ": " + (e.InnerException ?? e).Message);
+					Console.WriteLine("Failed: " + line + ": " + (e.InnerException ?? e));
 					return 1;
 				}
 			}

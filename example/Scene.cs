@@ -95,13 +95,14 @@ namespace Example
 			RandomGameUI random = Side<RandomGameUI>(lobby, "GameSide", new Vector3(0, 90, 0));
 			lobby.game = random;
 			random.players = new List<PlayerView>();
-			for (int i = 0; i < 5; i++) random.players.Add(Add<PlayerView>("Player" + i, random.transform));
+			for (int i = 0; i < 5; i++) random.players.Add(View("Player" + i, random.transform));
 			random.playerViewScale = 1;
 			random.mode = Add<ModeSelector>("Modes", random.transform);
 			random.mode.gameUI = random;
+			random.mode.buttons = new[] { Obj("Classic", random.mode.transform).transform, Obj("Survival", random.mode.transform).transform, Obj("Reverse", random.mode.transform).transform };
 			random.inviteFriends = Add<FriendsInviteUI>("InviteFriends", random.transform);
 			random.inviteFriends.gameUI = random;
-			random.inviteFriends.prefab = Host.MakePrefab(Add<PlayerView>("FriendView"));
+			random.inviteFriends.prefab = Host.MakePrefab(View("FriendView", null));
 			random.inviteFriends.views = new List<PlayerView>();
 			random.inviteFriends.scroller = Add<ScrollRect>("Scroll", random.inviteFriends.transform);
 			random.inviteFriends.scroller.content = Add<RectTransform>("Content", random.inviteFriends.scroller.transform);
@@ -190,10 +191,10 @@ namespace Example
 			hand.angleStep = 6;
 			hand.rotateSpeed = 90;
 			hand.cards = new List<CardTransform>();
-			hand.cardsPosition = Obj("CardsPosition", hand.transform).transform;
-			hand.cardsPosition.localPosition = new Vector3(0, -30, 0);
-			hand.dealOrigin = Obj("DealOrigin", hand.transform).transform;
-			hand.dealOrigin.localPosition = new Vector3(0, 10, 0);
+			hand.cardsPosition = Obj("CardsPosition", root).transform;
+			hand.cardsPosition.localPosition = new Vector3(0, -3, 0);
+			hand.dealOrigin = Obj("DealOrigin", root).transform;
+			hand.dealOrigin.localPosition = new Vector3(0, 8, 0);
 			hand.draggableHand = Add<DraggableHand>("HandArea", root);
 			hand.draggableHand.hand = hand;
 
@@ -226,8 +227,7 @@ namespace Example
 			gameplay.playersPanel.playerViews = new PlayerView[5];
 			for (int i = 0; i < 5; i++)
 			{
-				PlayerView view = gameplay.playersPanel.playerViews[i] = Add<PlayerView>("Player" + i, gameplay.playersPanel.transform);
-				view.statusImage = Add<StatusCloud>("Status", view.transform);
+				PlayerView view = gameplay.playersPanel.playerViews[i] = View("Player" + i, gameplay.playersPanel.transform);
 				view.isInGame = true;
 			}
 			gameplay.winnerLabel = Add<WinnerLabel>("Winner", root);
@@ -242,6 +242,14 @@ namespace Example
 			drag.mainCamera = gameplayCamera;
 			drag.defaultPlane = Add<DraggableObject>("Plane", root);
 			Collider(drag.defaultPlane, new Vector3(0, 0, 1.5f), new Vector3(200, 200, 0.1f));
+		}
+
+		static PlayerView View(string name, Transform parent)
+		{
+			PlayerView view = Add<PlayerView>(name, parent);
+			view.statusImage = Add<StatusCloud>("Status", view.transform);
+			view.statusImage.zees = new[] { Add<RectTransform>("Z1", view.statusImage.transform), Add<RectTransform>("Z2", view.statusImage.transform) };
+			return view;
 		}
 
 		/// <summary>A card as the prefab holds it: a root with CardTransform and the Card below.</summary>
