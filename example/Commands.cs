@@ -4,6 +4,8 @@
 //   tap <Target>.<Method> [args]      call what a scene button wired to that component calls
 //   set <Target>.<field[.field]> <v>  what the user types into a field
 //   drag hand:<i> answer              drag a hand card onto the answer slot (Input, Physics, DragController)
+//   play                              play the running game to its end: answer or judge with the first
+//                                     card each round, then tap the next-round button
 //   key <KeyCode> [<KeyCode>...]      press keys together for one frame
 //   pause | resume                    the app goes to the background and back
 //   quit
@@ -40,12 +42,8 @@ namespace Example
 			switch (words[0])
 			{
 				case "wait": Host.Run(Number(words[1])); break;
-				case "until":
-					float timeout = words.Length > 2 ? Number(words[2]) : 30f;
-					if (!Host.RunUntil(() => log.IndexOf(words[1], mark) >= 0, timeout))
-						throw new InvalidOperationException("no log line with \"" + words[1] + "\" in " + timeout + " s");
-					mark = log.IndexOf(words[1], mark) + 1;
-					break;
+				case "until": Await(words.Length > 2 ? Number(words[2]) : 30f, words[1]); break;
+				case "play": Play(); break;
 				case "tap": Tap(words[1], words.Skip(2).ToArray()); break;
 				case "set": Set(words[1], words[2]); break;
 				case "drag": Drag(words[1]); break;
@@ -62,6 +60,43 @@ namespace Example
 				default: throw new InvalidOperationException("unknown command " + words[0]);
 			}
 			return true;
+		}
+
+		/// <summary>Runs frames until a log line since the last one awaited holds one of the texts.</summary>
+		string Await(float timeout, params string[] texts)
+		{
+			int found = -1;
+			string which = null;
+			Func<bool> seen = () =>
+			{
+				found = -1;
+				foreach (string text in texts)
+				{
+					int at = log.IndexOf(text, mark);
+					if (at >= 0 && (found < 0 || at < found)) { found = at; which = text; }
+				}
+				return found >= 0;
+			};
+			if (!Host.RunUntil(seen, timeout))
+				throw new InvalidOperationException("no log line with \"" + string.Join("\" or \"", texts) + "\" in " + timeout + " s");
+			mark = found + 1;
+			return which;
+		}
+
+		void Play()
+		{
+			const string won = "You won the game!", lost = "You lose the game";
+			while (true)
+			{
+				string start = Await(60, "You are judge!", "You can answer!", won, lost);
+				if (start == won || start == lost) break;
+				if (start == "You are judge!") Await(60, "Choose the winner!");
+				Host.RunUntil(() => scene.hand.cards.Count > 0 && !scene.hand.isTransitionInProgress && scene.hand.cards[0].card.draggableCard.isActive && scene.hand.cards[0].card.cardState == CardState.InHand, 30);
+				Drag("hand:0");
+				if (Await(60, "Event RewardShown", won, lost) != "Event RewardShown") break;
+				Tap("GameplayManager.OnNextRoundPressed", new string[0]);
+			}
+			Await(30, "Event SessionEnded");
 		}
 
 		static string[] Split(string line)
@@ -143,7 +178,7 @@ namespace Example
 			Vector3 start = camera.WorldToScreenPoint(cards[index].card.transform.position);
 			Vector3 end = camera.WorldToScreenPoint(scene.answers.area.transform.position);
 			Input.SetMouse(start, true);
-			Console.WriteLine("DEBUG drag " + start + " -> " + end + " card " + cards[index].card.transform.position + " state " + cards[index].card.cardState + " active " + cards[index].card.draggableCard.isActive + " transition " + scene.hand.isTransitionInProgress + " hits " + string.Join(",", scene.drag.CastRay().Select(o => o.name)));
+			Console.WriteLine("drag card " + cards[index].card.id + " onto the answer slot");
 			Host.Step();
 			// Up out of the fan first, as a finger pulls a card, then across to the slot.
 			Vector3 up = new Vector3(start.x, end.y, start.z);
