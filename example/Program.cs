@@ -21,6 +21,7 @@ namespace Example
 			if (options.ContainsKey("facebook-user")) Facebook.Unity.FB.stubUserId = options["facebook-user"];
 			if (options.ContainsKey("facebook-friends")) Facebook.Unity.FB.stubFriendIds.AddRange(options["facebook-friends"].Split(','));
 
+			Host.realTimeFactor = 1;
 			LogTee log = new LogTee(Console.Out);
 			Console.SetOut(log);
 			Commands commands = new Commands(Scene.Build(server), log);

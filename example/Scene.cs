@@ -104,6 +104,8 @@ namespace Example
 			random.inviteFriends.gameUI = random;
 			random.inviteFriends.prefab = Host.MakePrefab(View("FriendView", null));
 			random.inviteFriends.views = new List<PlayerView>();
+			random.inviteFriends.grid = Add<GridLayoutGroup>("Grid", random.inviteFriends.transform);
+			for (int i = 0; i < 6; i++) random.inviteFriends.views.Add(View("Friend" + i, random.inviteFriends.grid.transform));
 			random.inviteFriends.scroller = Add<ScrollRect>("Scroll", random.inviteFriends.transform);
 			random.inviteFriends.scroller.content = Add<RectTransform>("Content", random.inviteFriends.scroller.transform);
 

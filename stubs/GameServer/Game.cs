@@ -475,14 +475,10 @@ namespace GameServer
 
 		#region Session and round replies
 
+		// The client reads a seat's status as its connection (GameInfoArgs: 1 connected) and works out the rest itself.
 		int Status(Session s, long id)
 		{
-			Round r = s.Current;
-			if (s.Left.Contains(id)) return 2;                                   // Disconnected
-			if (r == null || r.Phase == 2) return 1;                             // Ready
-			if (r.Phase == 1) return id == r.Judge ? 4 : 1;                      // Judging / Ready
-			if (id == r.Judge) return 3;                                         // WaitingToJudge
-			return r.Answers.Any(a => a[0] == id) ? 1 : 0;                       // Ready / Answering
+			return s.Left.Contains(id) ? 2 : 1;
 		}
 
 		static double TimeLeft(Round r)

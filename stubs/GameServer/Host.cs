@@ -128,7 +128,10 @@ namespace GameServer
 			app.DisposeAsync().AsTask().Wait();
 		}
 
-		static void Log(string line) { Console.WriteLine("[server] " + line); }
+		// Where the request log goes; a test running the stand-in in its own process may silence it.
+		public static TextWriter log = Console.Out;
+
+		static void Log(string line) { log.WriteLine("[server] " + line); }
 
 		static Dictionary<string, string> Form(string body)
 		{

@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine (UI/media): UnityEngine.EventSystems, the base of UI components and pointer event data.
 namespace UnityEngine.EventSystems
 {
+	// UI objects sit on RectTransforms.
+	[RequireComponent(typeof(RectTransform))]
 	public abstract class UIBehaviour : MonoBehaviour
 	{
 	}

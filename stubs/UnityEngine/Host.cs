@@ -36,6 +36,10 @@ namespace UnityEngine
 			building = true;
 			try { build(); }
 			finally { building = false; }
+			// A scene's references all exist before the first Awake.
+			foreach (var b in behaviours.ToArray())
+				if (b.GetType().Assembly != engine)
+					FillEngineFields(b);
 			for (int i = 0; i < behaviours.Count; i++)
 			{
 				var b = behaviours[i];

@@ -40,7 +40,8 @@ namespace RuleTests
 
 		public static void UsePrefs(string name)
 		{
-			UnityEngine.PlayerPrefs.filePath = Path.Combine(Path.GetTempPath(), "h9-" + name + "-" + Guid.NewGuid().ToString("N") + ".json");
+			UnityEngine.PlayerPrefs.filePath = Path.Combine(Path.GetTempPath(), "rule-tests-" + name + ".json");
+			File.Delete(UnityEngine.PlayerPrefs.filePath);
 			UnityEngine.PlayerPrefs.Reload();
 		}
 	}
