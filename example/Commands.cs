@@ -85,18 +85,17 @@ namespace Example
 
 		void Play()
 		{
-			const string won = "You won the game!", lost = "You lose the game";
+			const string ended = "Event SessionEnded";
 			while (true)
 			{
-				string start = Await(60, "You are judge!", "You can answer!", won, lost);
-				if (start == won || start == lost) break;
-				if (start == "You are judge!") Await(60, "Choose the winner!");
+				string start = Await(60, "PLAYER ANSWER PHASE", "JUDGE ANSWER PHASE", ended);
+				if (start == ended) break;
+				if (start == "JUDGE ANSWER PHASE") Await(60, "JUDGE JUDGE PHASE");
 				Host.RunUntil(() => scene.hand.cards.Count > 0 && !scene.hand.isTransitionInProgress && scene.hand.cards[0].card.draggableCard.isActive && scene.hand.cards[0].card.cardState == CardState.InHand, 30);
 				Drag("hand:0");
-				if (Await(60, "Event RewardShown", won, lost) != "Event RewardShown") break;
+				if (Await(60, "Event RewardShown", ended) == ended) break;
 				Tap("GameplayManager.OnNextRoundPressed", new string[0]);
 			}
-			Await(30, "Event SessionEnded");
 		}
 
 		static string[] Split(string line)

@@ -73,7 +73,7 @@ namespace Example
 			game.lobbyRoot = Obj("LobbyRoot").transform;
 			game.gameplayRoot = Obj("GameplayRoot").transform;
 			game.friendsManager = Add<FriendsManager>("Friends");
-			game.popupMessage = Add<PopupMessage>("Popup", game.lobbyRoot);
+			game.popupMessage = Add<PopupMessage>("Popup");
 			game.loginScreen = Add<LoginScreen>("LoginScreen", game.lobbyRoot);
 			game.loginScreen.objects = new[] { Obj("SkipButton", game.loginScreen.transform).transform, Obj("LogInButton", game.loginScreen.transform).transform };
 			game.loginScreen.gameObject.SetActive(false);

@@ -89,6 +89,7 @@ public class Session
 			case SessionStatus.Pending:
 			case SessionStatus.Waiting:
 				controller.OnSessionJoined(id, this);
+				controller.OnSessionPlayersChanged(this);
 				break;
 			case SessionStatus.InProgress:
 				status = SessionStatus.InProgress;
@@ -121,6 +122,7 @@ public class Session
 			// A created friendly session holds only its creator.
 			data.players = e.players.Length > 0 ? e.players : new long[] { controller.profileId };
 			controller.OnSessionJoined(id, this);
+			controller.OnSessionPlayersChanged(this);
 		}
 		else if (id != -1 && (e.sessionId == -1 || e.sessionId == id) && e.players.Length > 0)
 		{

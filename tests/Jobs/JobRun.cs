@@ -70,7 +70,12 @@ namespace Jobs
 			return http.PostAsync(server.Url + path, body).Result.Content.ReadAsStringAsync().Result;
 		}
 
-		/// <summary>Another player's socket on the server stand-in: sends commands, keeps what it is sent.</summary>
+		public string Get(string path)
+		{
+			return http.GetStringAsync(server.Url + path).Result;
+		}
+
+				/// <summary>Another player's socket on the server stand-in: sends commands, keeps what it is sent.</summary>
 		public ClientWebSocket Player(long profileId, params string[] commands)
 		{
 			ClientWebSocket socket = new ClientWebSocket();

@@ -40,8 +40,7 @@ namespace Jobs
 			run.Do("tap PopupMessage.OnAcceptPressed", "set PhotoBoxUI.nameInput.text Zoe", "tap PhotoBoxUI.OnDonePressed", "until \"You entered in lobby\"");
 			long id = ProfileDatabase.GetProfileId();
 			Assert.True(id > 8);
-			Assert.Contains("\"username\":\"Zoe\"", run.Post("/player_profile/common_info/" + id, ""));
-			Assert.Contains("\"frame\":1", run.Post("/player_profile/common_info/" + id, ""));
+			Assert.Contains("\"username\":\"Zoe\",\"picture_link\":\"" + run.server.Url + "/img/u1.png\",\"frame\":1", run.Get("/player_profile/common_info/" + id));
 		}
 
 		[Theory]
@@ -80,8 +79,8 @@ namespace Jobs
 			run.Do("drag hand:0 answer", "until \"set_winner -> 1\"", "until \"Event RewardShown\"");
 			Assert.True(run.scene.gameplay.winnerLabel.textLabel.text.Length > 0);
 
-			run.Do("tap GameplayManager.OnNextRoundPressed", "until \"You can answer!\"", "wait 3");
-			Assert.Equal(5, run.scene.hand.cards.Count);
+			run.Do("tap GameplayManager.OnNextRoundPressed", "until \"PLAYER ANSWER PHASE\"");
+			Assert.True(Host.RunUntil(() => run.scene.hand.cards.Count == 5 && !run.scene.hand.isTransitionInProgress, 10));
 			run.Do("drag hand:0 answer", "until \"post_answer -> 1\"", "until \"Waiting judge's answer!\"", "until \"Event RewardShown\"");
 			Assert.True(run.scene.gameplay.playersPanel.playerViews.Sum(v => int.Parse(v.scoreLabel.text)) >= 2);
 		}
