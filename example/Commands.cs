@@ -9,7 +9,8 @@
 //   key <KeyCode> [<KeyCode>...]      press keys together for one frame
 //   pause | resume                    the app goes to the background and back
 //   quit
-// A target is a component type name, or "ObjectName/TypeName" for one object of several.
+// A target is a component type name, or "ObjectName/TypeName" for one object of several, or
+// "hand:<i>/TypeName" for one on a card in the hand.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -118,7 +119,7 @@ namespace Example
 			return float.Parse(text, CultureInfo.InvariantCulture);
 		}
 
-		public static Component Find(string target)
+		Component Find(string target)
 		{
 			string objectName = null;
 			if (target.Contains('/'))
@@ -126,13 +127,19 @@ namespace Example
 				objectName = target.Substring(0, target.IndexOf('/'));
 				target = target.Substring(target.IndexOf('/') + 1);
 			}
-			Component found = UnityEngine.Object.FindObjectsOfType<Component>().FirstOrDefault(c =>
+			IEnumerable<Component> all = UnityEngine.Object.FindObjectsOfType<Component>();
+			if (objectName != null && objectName.StartsWith("hand:"))
+			{
+				all = scene.hand.cards[int.Parse(objectName.Substring(5))].GetComponentsInChildren<Component>();
+				objectName = null;
+			}
+			Component found = all.FirstOrDefault(c =>
 				c.GetType().Name == target && (objectName == null || c.gameObject.name == objectName));
 			if (found == null) throw new InvalidOperationException("no active " + target);
 			return found;
 		}
 
-		static void Tap(string call, string[] args)
+		void Tap(string call, string[] args)
 		{
 			int dot = call.LastIndexOf('.');
 			Component target = Find(call.Substring(0, dot));
@@ -146,7 +153,7 @@ namespace Example
 			Host.Step();
 		}
 
-		static void Set(string path, string value)
+		void Set(string path, string value)
 		{
 			string[] parts = path.Split('.');
 			object owner = Find(parts[0]);

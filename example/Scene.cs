@@ -16,6 +16,7 @@ namespace Example
 		public AnswersBlock answers;
 		public DragController drag;
 		public Camera gameplayCamera;
+		public CameraTest cameraTest;
 
 		/// <summary>Builds the scene with every service URL pointed at the server stand-in.</summary>
 		public static Scene Build(string serverUrl)
@@ -81,7 +82,9 @@ namespace Example
 			MakeLobby();
 			MakeGameplay();
 			MakeShare();
-			Add<CameraTest>("CameraTest").gameObject.SetActive(false);
+			cameraTest = Add<CameraTest>("CameraTest");
+			cameraTest.gameObject.SetActive(false);
+			Add<RatePopup>("RatePopup");
 		}
 
 		void MakeLobby()
@@ -169,6 +172,7 @@ namespace Example
 			settings.notificationsToggle = Add<ToggleAnimator>("NotificationsToggle", settings.transform);
 			settings.facebookToggle = Add<ToggleAnimator>("FacebookToggle", settings.transform);
 
+			Add<ButtonClickSound>("PlayButton", lobby.main.transform);
 			foreach (string key in new[] { "lobby_play", "lobby_friends" })
 				Add<LocalizableText>("Label_" + key, lobby.main.transform).id = key;
 		}

@@ -1,7 +1,9 @@
 // One run of the program as example/ starts it: a fresh server stand-in in this process, a fresh
 // scene, and the user's actions carried out by example's own Commands.
 using System;
+using System.Collections;
 using System.IO;
+using System.Reflection;
 using System.Net.Http;
 using System.Net.WebSockets;
 using System.Text;
@@ -30,6 +32,7 @@ namespace Jobs
 			GameServerHost.log = TextWriter.Null;
 			server = GameServerHost.Start(0, new ServerSettings { AnswerTime = 5, JudgeTime = 5, BotDelay = 0.2, Pause = 0.3, Rounds = rounds });
 			Host.Reset();
+			ForgetEarlierRuns();
 			Host.realTimeFactor = 0.3f;
 			PlayerPrefs.filePath = Path.Combine(Path.GetTempPath(), "job-" + Guid.NewGuid().ToString("N") + ".json");
 			PlayerPrefs.Reload();
@@ -41,6 +44,25 @@ namespace Jobs
 			Console.SetOut(log);
 			scene = Scene.Build(server.Url);
 			commands = new Commands(scene, log);
+		}
+
+		/// <summary>
+		/// What a new process would not hold: subscriptions that earlier runs' scripts left in static
+		/// fields (the game's events, currency and config callbacks, the ads stand-in's handlers).
+		/// </summary>
+		static void ForgetEarlierRuns()
+		{
+			const BindingFlags flags = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+			foreach (Type type in typeof(GameController).Assembly.GetTypes().Concat(typeof(Host).Assembly.GetTypes()))
+				foreach (FieldInfo field in type.GetFields(flags).Where(f => !f.IsLiteral && !type.ContainsGenericParameters))
+				{
+					object value = field.GetValue(null);
+					if (value is Delegate && !field.IsInitOnly) field.SetValue(null, null);
+					else if (value is IDictionary map && field.FieldType.GetGenericArguments().LastOrDefault()?.IsSubclassOf(typeof(Delegate)) == true) map.Clear();
+					else if (value != null && value.GetType() == type && !(value is UnityEngine.Object))
+						foreach (FieldInfo handler in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Where(f => f.FieldType.IsSubclassOf(typeof(Delegate))))
+							handler.SetValue(value, null);
+				}
 		}
 
 		/// <summary>The program's log goes to JOB_LOGS/&lt;test&gt;.log when that folder is set.</summary>
