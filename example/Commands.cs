@@ -32,6 +32,7 @@ namespace Example
 		{
 			this.scene = scene;
 			this.log = log;
+			mark = log.Count;
 		}
 
 		/// <summary>Carries out one line; returns false on quit. Throws when the action can't be done.</summary>

@@ -48,7 +48,8 @@ namespace Jobs
 
 		/// <summary>
 		/// What a new process would not hold: subscriptions that earlier runs' scripts left in static
-		/// fields (the game's events, currency and config callbacks, the ads stand-in's handlers).
+		/// fields (the game's events, currency and config callbacks, the ads stand-in's handlers) and
+		/// the databases' caches.
 		/// </summary>
 		static void ForgetEarlierRuns()
 		{
@@ -58,6 +59,7 @@ namespace Jobs
 				{
 					object value = field.GetValue(null);
 					if (value is Delegate && !field.IsInitOnly) field.SetValue(null, null);
+					else if ((value is IDictionary || value is IList) && field.IsFamily && type.Assembly == typeof(GameController).Assembly) value.GetType().GetMethod("Clear").Invoke(value, null);
 					else if (value is IDictionary map && field.FieldType.GetGenericArguments().LastOrDefault()?.IsSubclassOf(typeof(Delegate)) == true) map.Clear();
 					else if (value != null && value.GetType() == type && !(value is UnityEngine.Object))
 						foreach (FieldInfo handler in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Where(f => f.FieldType.IsSubclassOf(typeof(Delegate))))
@@ -79,6 +81,7 @@ namespace Jobs
 		public JobRun Restart()
 		{
 			Host.Reset();
+			ForgetEarlierRuns();
 			PlayerPrefs.Reload();
 			scene = Scene.Build(server.Url);
 			commands = new Commands(scene, log);
@@ -142,6 +145,7 @@ namespace Jobs
 				"tap ScreenCapturer.ToggleCapture",
 				"wait 0.5",
 				"tap ScreenCapturer.ToggleCapture",
+				"wait 0.5",
 				"tap PhotoBoxUI.OnDonePressed",
 				"until \"You entered in lobby\"",
 				"wait 2");

@@ -81,7 +81,8 @@ namespace Jobs
 
 			run.Do("tap GameplayManager.OnNextRoundPressed", "until \"PLAYER ANSWER PHASE\"");
 			Assert.True(Host.RunUntil(() => run.scene.hand.cards.Count == 5 && !run.scene.hand.isTransitionInProgress, 10));
-			run.Do("drag hand:0 answer", "until \"post_answer -> 1\"", "until \"Waiting judge's answer!\"", "until \"Event RewardShown\"");
+			run.Do("drag hand:0 answer", "until \"post_answer -> 1\"", "until \"Event RewardShown\"");
+			Assert.True(run.Logged("Waiting judge's answer!"));
 			Assert.True(run.scene.gameplay.playersPanel.playerViews.Sum(v => int.Parse(v.scoreLabel.text)) >= 2);
 		}
 

@@ -37,7 +37,7 @@ namespace Jobs
 			string text = run.scene.lobby.favorites.GetComponentInChildren<FavoritesItem>().myText.text;
 			Assert.StartsWith(TextsDatabase.GetQuestion(question).Split(TextsDatabase.gapString)[0], text);
 			Assert.Contains(TextsDatabase.GetAnswer(liked[0]), text);
-			run.Do("tap Page0/Item0/FavoritesItem.RemoveSelf", "until \"remove_favorite -> 1\"");
+			run.Do("tap Item0/FavoritesItem.OnItemPressed", "wait 1", "tap Like/LikePanel.OnLikePressed", "until \"remove_favorite -> 1\"");
 			Assert.Equal(1, FavoritesDatabase.itemCount);
 			Assert.Equal(liked[1], FavoritesDatabase.GetEntry(0).answerId);
 		}
@@ -102,7 +102,7 @@ namespace Jobs
 		{
 			using JobRun run = new JobRun(2).Do("until \"You entered in lobby\"", "wait 1", "tap LobbyUI.ShowPhoto", "wait 1",
 				"set PhotoBoxUI.nameInput.text Benny", "tap ScreenCapturer.ToggleCapture", "wait 0.5", "tap ScreenCapturer.ToggleCapture",
-				"tap PhotoBoxUI.OnDonePressed", "until \"modify_data -> 1\"", "wait 1");
+				"wait 0.5", "tap PhotoBoxUI.OnDonePressed", "until \"modify_data -> 1\"", "wait 1");
 			Assert.Contains("\"username\":\"Benny\",\"picture_link\":\"" + run.server.Url + "/img/u", run.Get("/player_profile/common_info/2"));
 			Assert.Equal("Benny", ProfileDatabase.GetProfileEntry(2).name);
 		}
@@ -122,17 +122,18 @@ namespace Jobs
 		public void Job17_InterstitialsFollowTheConfigUntilAdsAreRemoved()
 		{
 			using JobRun run = new JobRun(1).Do("until \"You entered in lobby\"", "wait 2");
-			Assert.False(run.Logged("interstitial show"));
+			Assert.False(run.Logged("at Startup"));
 			run.Restart().Do("until \"You entered in lobby\"", "wait 2");
-			Assert.True(run.Logged("interstitial show"));
+			Assert.True(run.Logged("Interstitial for AdMob at Startup"));
 
 			int mark = run.Mark;
 			run.Do("pause", "resume", "wait 1");
 			Assert.True(run.LoggedSince(mark, "interstitial show"));
 			StandardPurchasingModule.PayNextPurchase();
-			run.Do("tap ShopController.OnPurchasePressed remove_ads 0", "until \"get_purchases -> [\\\"remove_ads\\\"]\"", "wait 1");
+			run.Do("pause", "resume", "tap ShopController.OnPurchasePressed remove_ads 0", "until \"get_purchases -> [\\\"remove_ads\\\"]\"", "wait 1");
 			mark = run.Mark;
 			run.Do("pause", "resume", "wait 1");
+			Assert.True(run.LoggedSince(mark, "Event GameRestored"));
 			Assert.False(run.LoggedSince(mark, "interstitial show"));
 		}
 
