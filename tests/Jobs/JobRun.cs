@@ -48,8 +48,8 @@ namespace Jobs
 
 		/// <summary>
 		/// What a new process would not hold: subscriptions that earlier runs' scripts left in static
-		/// fields (the game's events, currency and config callbacks, the ads stand-in's handlers) and
-		/// the databases' caches.
+		/// fields (the game's events, currency and config callbacks, the ads stand-in's handlers), flags
+		/// and the databases' caches.
 		/// </summary>
 		static void ForgetEarlierRuns()
 		{
@@ -58,7 +58,7 @@ namespace Jobs
 				foreach (FieldInfo field in type.GetFields(flags).Where(f => !f.IsLiteral && !type.ContainsGenericParameters))
 				{
 					object value = field.GetValue(null);
-					if (value is Delegate && !field.IsInitOnly) field.SetValue(null, null);
+					if ((value is Delegate || value is bool) && !field.IsInitOnly) field.SetValue(null, value is bool ? false : null);
 					else if ((value is IDictionary || value is IList) && field.IsFamily && type.Assembly == typeof(GameController).Assembly) value.GetType().GetMethod("Clear").Invoke(value, null);
 					else if (value is IDictionary map && field.FieldType.GetGenericArguments().LastOrDefault()?.IsSubclassOf(typeof(Delegate)) == true) map.Clear();
 					else if (value != null && value.GetType() == type && !(value is UnityEngine.Object))

@@ -126,11 +126,12 @@ namespace Jobs
 			run.Restart().Do("until \"You entered in lobby\"", "wait 2");
 			Assert.True(run.Logged("Interstitial for AdMob at Startup"));
 
+			// Each shown ad sets PauseWatcher.IgnorePause, so the next resume is the return from it.
 			int mark = run.Mark;
-			run.Do("pause", "resume", "wait 1");
+			run.Do("pause", "resume", "pause", "resume", "wait 1");
 			Assert.True(run.LoggedSince(mark, "interstitial show"));
 			StandardPurchasingModule.PayNextPurchase();
-			run.Do("pause", "resume", "tap ShopController.OnPurchasePressed remove_ads 0", "until \"get_purchases -> [\\\"remove_ads\\\"]\"", "wait 1");
+			run.Do("pause", "resume", "tap ShopController.OnPurchasePressed remove_ads 0", "until \"buy_item -> 1\"", "until \"get_purchases -> \"", "wait 1");
 			mark = run.Mark;
 			run.Do("pause", "resume", "wait 1");
 			Assert.True(run.LoggedSince(mark, "Event GameRestored"));
