@@ -39,7 +39,6 @@ namespace Facebook.Unity
 		IEnumerable<string> To { get; }
 	}
 
-	public interface IAppInviteResult : IResult { }
 
 	public class AccessToken
 	{
@@ -57,7 +56,7 @@ namespace Facebook.Unity
 		}
 	}
 
-	internal sealed class Result : ILoginResult, IGraphResult, IAppRequestResult, IAppInviteResult
+	internal sealed class Result : ILoginResult, IGraphResult, IAppRequestResult
 	{
 		public string Error { get; set; }
 		public IDictionary<string, object> ResultDictionary { get; set; }
@@ -137,15 +136,6 @@ namespace Facebook.Unity
 			r.RequestID = "request_1";
 			r.To = sentTo;
 			if (callback != null) callback(r);
-		}
-
-		public static class Mobile
-		{
-			public static void AppInvite(Uri appLinkUrl, Uri previewImageUrl = null, FacebookDelegate<IAppInviteResult> callback = null)
-			{
-				Debug.Log("[facebook stand-in] app invite " + appLinkUrl);
-				if (callback != null) callback(new Result(new Dictionary<string, object> { { "didComplete", true } }));
-			}
 		}
 	}
 }

@@ -32,8 +32,6 @@ namespace UnityEngine
 			pixels = new Color[w * h];
 		}
 
-		public Color GetPixel(int x, int y) { return pixels[y * w + x]; }
-		public void SetPixel(int x, int y, Color color) { pixels[y * w + x] = color; }
 		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
 		public void SetPixels(Color[] colors) { Array.Copy(colors, pixels, pixels.Length); }
 
@@ -78,7 +76,6 @@ namespace UnityEngine
 			h = height;
 		}
 
-		public void Release() { }
 	}
 
 	public class Sprite : Object

@@ -247,7 +247,6 @@ namespace UnityEngine
 		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
 		public void StopCoroutine(IEnumerator routine) { Host.StopWhere(c => c.owner == this && c.routine == routine); }
 		public void StopCoroutine(string methodName) { Host.StopWhere(c => c.owner == this && c.method == methodName); }
-		public void StopAllCoroutines() { Host.StopWhere(c => c.owner == this); }
 
 		public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, 0f); }
 

@@ -51,8 +51,6 @@ namespace UnityEngine
 		public void Rotate(Vector3 eulers) { localRotationV = localRotationV * Quaternion.Euler(eulers); }
 
 		public Transform parent { get { return parentT; } set { SetParent(value, true); } }
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
 
 		// A child by name, or by a path of names joined with '/'.
 		public Transform Find(string path)
@@ -96,7 +94,6 @@ namespace UnityEngine
 
 		List<Transform> siblings { get { return parentT != null ? parentT.children : null; } }
 
-		public int GetSiblingIndex() { return siblings == null ? 0 : siblings.IndexOf(this); }
 
 		public void SetSiblingIndex(int index)
 		{

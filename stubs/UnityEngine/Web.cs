@@ -77,11 +77,6 @@ namespace UnityEngine
 		readonly List<(string name, byte[] data, string file, string type)> parts = new List<(string, byte[], string, string)>();
 		readonly string boundary = Guid.NewGuid().ToString("N");
 
-		public void AddField(string fieldName, string value)
-		{
-			parts.Add((fieldName, Encoding.UTF8.GetBytes(value), null, "text/plain; charset=\"utf-8\""));
-		}
-
 		public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null)
 		{
 			parts.Add((fieldName, contents, fileName ?? "file.dat", mimeType ?? "application/octet-stream"));
