@@ -750,6 +750,7 @@ public class GameController : MonoBehaviour
 			loginScreen.Hide();
 
 			ProfileDatabase.SetProfileId(e.val);
+			profileId = e.val;
 			Server.instance.EnterLobby(e.val, OnJoinedLobby, OnJoinLobbyFailed);
 		}
 		else

@@ -52,6 +52,7 @@ namespace Jobs
 			Facebook.Unity.FB.stubUserId = facebookId;
 			run.Do("tap GameController.OnLoginScreenLogInPressed", "wait 3");
 			Assert.Equal(profile, ProfileDatabase.GetProfileId());
+			Assert.Equal(profile, run.scene.game.profileId);
 			Assert.Equal(profile > 0, run.Logged("You entered in lobby"));
 			Assert.Equal(profile < 0, run.scene.lobby.startPhoto.transform.localScale != Vector3.zero && run.Logged("Fb id fb_999 free"));
 		}
