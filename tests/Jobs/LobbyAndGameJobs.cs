@@ -104,16 +104,18 @@ namespace Jobs
 		public void Job08_FriendsGameInvitesFourPickedFriends()
 		{
 			using JobRun run = new JobRun(1).Do("until \"You entered in lobby\"", "wait 1");
+			long eve = long.Parse(run.Post("/player_profile/registration", "username=Eve&picture_link=none"));
+			run.Post("/player_profile/change_facebook_id", "profile_id=" + eve + "&facebook_id=fb_eve");
 			Facebook.Unity.FB.stubUserId = "fb_1";
-			Facebook.Unity.FB.stubFriendIds.AddRange(new[] { "fb_2", "fb_3", "fb_4", "fb_777" });
+			Facebook.Unity.FB.stubFriendIds.AddRange(new[] { "fb_2", "fb_3", "fb_777", "fb_4", "fb_eve" });
 			run.Do(
 				"tap GameController.OnFriendsPressed", "tap PopupMessage.OnAcceptPressed", "wait 1", "tap ModeSelector.OnModePressed 1", "wait 2");
-			Assert.Equal(new long[] { 2, 3, 4 }, ProfileDatabase.GetFacebookFriends().OrderBy(id => id));
+			Assert.Equal(new long[] { 2, 3, 4, eve }, ProfileDatabase.GetFacebookFriends().OrderBy(id => id));
 
 			run.Do("tap Friend0/PlayerView.OnButtonPressed", "tap Friend1/PlayerView.OnButtonPressed", "tap Friend2/PlayerView.OnButtonPressed");
 			Assert.False(run.scene.lobby.game.inviteFriends.nextButton.interactable);
 			run.Do("tap Friend3/PlayerView.OnButtonPressed", "tap FriendsInviteUI.OnNextPressed", "until \"Success available games for creator\"", "wait 2");
-			Assert.Equal(3, Enumerable.Range(2, 3).Count(friend => run.Post("/player_profile/get_friendly_invitations", "profile_id=" + friend) == "[\"1\"]"));
+			Assert.All(new long[] { 2, 3, 4, eve }, friend => Assert.Equal("[\"1\"]", run.Post("/player_profile/get_friendly_invitations", "profile_id=" + friend)));
 		}
 
 		[Fact]
