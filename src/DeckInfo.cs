@@ -77,7 +77,7 @@ public class DeckInfo
         {
             ["id"] = "deck_" + id,
             ["nameText"] = name,
-            ["decriptionText"] = "TBA",
+            ["descriptionText"] = "TBA",
             ["priceText"] = string.Empty,
             ["imagePath"] = "DB_" + id,
             ["purchaseId"] = "_____",

@@ -60,6 +60,9 @@ namespace Jobs
 		public void Job13_ShopBuysWithCoffeeAndCupsWhileTheStoreStaysUnpaid()
 		{
 			using JobRun run = new JobRun(1).Do("until \"You entered in lobby\"", "wait 2", "tap LobbyUI.OpenShop", "wait 2");
+			run.Do("tap Tab_decks/ShopTab.OnTabPressed", "wait 1");
+			ShopListItem party = UnityEngine.Object.FindObjectsOfType<ShopListItem>().First(i => i.purchaseId == "deck_2");
+			Assert.Equal(("Party", "TBA"), (party.nameLabel.text, party.caption.text));
 			run.Do("tap Tab_extras/ShopTab.OnTabPressed", "wait 1");
 			ShopListItem bigHand = UnityEngine.Object.FindObjectsOfType<ShopListItem>().First(i => i.purchaseId == "big_hand_1");
 			Assert.Equal(LocalizationDatabase.GetLocalizedString("lobby_shop_big_hand_1"), bigHand.nameLabel.text);
