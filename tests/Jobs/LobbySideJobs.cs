@@ -185,8 +185,10 @@ namespace Jobs
 			Assert.NotEqual(before, background.frontImage.sprite.name);
 			Assert.All(run.scene.hand.cards, c => Assert.Equal(180, c.card.flipOrigin.localEulerAngles.y, 1));
 
-			run.Do("key W", "wait 0.5");
-			Assert.True(run.Logged("PourCoffee") || run.scene.gameplay.rewards.cup.gameObject.activeSelf);
+			Func<bool> pouring = () => UnityEngine.Object.FindObjectOfType<SoundManager>().GetComponentsInChildren<AudioSource>().Any(s => s.isPlaying && s.clip.name == "Sounds/PourCoffee");
+			Assert.False(pouring());
+			run.Do("key W", "wait 1");
+			Assert.True(pouring());
 			run.Do("key RightAlt L", "until \">> leave_game_session=1,1\"", "key RightAlt I", "until \"get_friendly_invitations\"", "key RightAlt C");
 			Assert.False(PlayerPrefs.HasKey("ppid"));
 		}
