@@ -8,6 +8,7 @@
 //                                     card each round, then tap the next-round button
 //   key <KeyCode> [<KeyCode>...]      press keys together for one frame
 //   pause | resume                    the app goes to the background and back
+//   camera-test                       open the camera test screen
 //   quit
 // A target is a component type name, or "ObjectName/TypeName" for one object of several, or
 // "hand:<i>/TypeName" for one on a card in the hand.
@@ -58,6 +59,7 @@ namespace Example
 					break;
 				case "pause": Host.SetPaused(true); Host.Step(); break;
 				case "resume": Host.SetPaused(false); Host.Step(); break;
+				case "camera-test": scene.cameraTest.gameObject.SetActive(true); Host.Step(); break;
 				case "quit": return false;
 				default: throw new InvalidOperationException("unknown command " + words[0]);
 			}

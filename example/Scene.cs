@@ -84,7 +84,7 @@ namespace Example
 			MakeShare();
 			cameraTest = Add<CameraTest>("CameraTest");
 			cameraTest.gameObject.SetActive(false);
-			Add<RatePopup>("RatePopup");
+			Add<RatePopup>("RatePopup").storeUrl = "https://play.google.com/store/apps/details?id=com.card.game.goatinbox";
 		}
 
 		void MakeLobby()
@@ -155,10 +155,11 @@ namespace Example
 				block.gameObject.AddComponent<VerticalLayoutGroup>();
 				block.manager = favorites;
 				block.items = new List<FavoritesItem>();
-				for (int i = 0; i < 8; i++)
+				for (int i = 0; i < 9; i++)
 				{
 					FavoritesItem item = Add<FavoritesItem>("Item" + i, block.transform);
 					item.block = block;
+					item.selectionColor = "#E8891C";
 					item.likePanel = Add<LikePanel>("Like", item.transform);
 					block.items.Add(item);
 				}

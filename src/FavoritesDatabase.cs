@@ -39,7 +39,8 @@ public class FavoritesDatabase
 			entries.Add(new FavoritesEntry(item.ToLong("question_id"), item.ToLong("answer_id")));
 		}
 
-		if (onDatabaseLoaded != null)
+		// The pages are built from the card texts: until they are in, TextsDatabase calls this.
+		if (onDatabaseLoaded != null && TextsDatabase.isLoaded)
 		{
 			onDatabaseLoaded();
 		}

@@ -14,12 +14,22 @@ public class TextsDatabase
 
 	protected static Dictionary<long, DeckInfo> decks = new Dictionary<long, DeckInfo>();
 	protected static Dictionary<long, string> questions = new Dictionary<long, string>();
+	protected static int pendingReplies;
+
+	/// <summary>
+	/// True once every reply asked for by Init is in.
+	/// </summary>
+	public static bool isLoaded
+	{
+		get { return pendingReplies <= 0; }
+	}
 
 	/// <summary>
 	/// Loads the deck list, each deck's cards and all questions.
 	/// </summary>
 	public static void Init()
 	{
+		pendingReplies = 2;
 		Server.instance.GetDeckList(OnDeckListReceived);
 		Server.instance.GetQuestions(OnQuestionsReceived);
 	}
@@ -41,7 +51,9 @@ public class TextsDatabase
 		}
 
 		decks = new Dictionary<long, DeckInfo>();
-		foreach (JSON item in ReadItems(e.val))
+		JSON[] items = ReadItems(e.val);
+		pendingReplies += items.Length;
+		foreach (JSON item in items)
 		{
 			DeckInfo deck = new DeckInfo(item.ToLong("id"), item.ToInt("currency"), item.ToInt("cost"),
 				item.ToString("name"), item.ToString("img"));
@@ -53,8 +65,10 @@ public class TextsDatabase
 				{
 					deck.SetCardsData(c.val);
 				}
+				OnReplyHandled();
 			});
 		}
+		OnReplyHandled();
 	}
 
 	protected static void OnQuestionsReceived(NetworkEventArgs a)
@@ -70,6 +84,20 @@ public class TextsDatabase
 		foreach (JSON item in ReadItems(e.val))
 		{
 			questions[item.ToLong("id")] = item.ToString("textOfQuestion");
+		}
+		OnReplyHandled();
+	}
+
+	/// <summary>
+	/// The favorites pages are built from these texts, so they are built once all are in (the
+	/// favorites may have come first and waited).
+	/// </summary>
+	protected static void OnReplyHandled()
+	{
+		pendingReplies--;
+		if (isLoaded && FavoritesDatabase.onDatabaseLoaded != null)
+		{
+			FavoritesDatabase.onDatabaseLoaded();
 		}
 	}
 

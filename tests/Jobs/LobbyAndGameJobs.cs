@@ -71,7 +71,7 @@ namespace Jobs
 		[Fact]
 		public void Job05And06_JudgeThenAnswerARound()
 		{
-			using JobRun run = JobRun.Registered().Do("tap GameController.OnRandomPressed", StartRandomGame, "until \"You are judge!\"", "wait 1");
+			using JobRun run = JobRun.Registered().Do("tap GameController.OnRandomPressed", StartRandomGame, "until \"You are judge!\"", "until \"JUDGE ANSWER PHASE\"");
 			Assert.Empty(run.scene.hand.cards);
 
 			run.Do("until \"Choose the winner!\"", "wait 2");

@@ -14,8 +14,12 @@ namespace Jobs
 		/// <summary>A random game run up to the judge's choice, where four answers lie in the hand.</summary>
 		static JobRun Judging(long profileId = 1)
 		{
-			JobRun run = new JobRun(profileId).Do("until \"You entered in lobby\"", "wait 1", "tap GameController.OnRandomPressed",
-				"tap ModeSelector.OnModePressed 1", "until \"JUDGE JUDGE PHASE\"");
+			return Judging(new JobRun(profileId).Do("until \"You entered in lobby\"", "wait 1"));
+		}
+
+		static JobRun Judging(JobRun run)
+		{
+			run.Do("tap GameController.OnRandomPressed", "tap ModeSelector.OnModePressed 1", "until \"JUDGE JUDGE PHASE\"");
 			Assert.True(Host.RunUntil(() => run.scene.hand.cards.Count == 4 && !run.scene.hand.isTransitionInProgress, 10));
 			return run;
 		}
@@ -23,7 +27,18 @@ namespace Jobs
 		[Fact]
 		public void Job11_LikedAnswersReachTheFavoritesSideAndOneIsRemoved()
 		{
-			using JobRun run = Judging();
+			// Stored before the launch: the side opened from the lobby at first entry shows it, then it is removed.
+			using JobRun run = new JobRun(1);
+			run.Post("/player_profile/set_favorite", "profile_id=1&question_id=2&answer_id=103");
+			run.Do("until \"You entered in lobby\"", "wait 2", "tap LobbyUI.OpenFavorites", "wait 2");
+			string text = run.scene.lobby.favorites.GetComponentInChildren<FavoritesItem>().myText.text;
+			Assert.StartsWith(TextsDatabase.GetQuestion(2).Split(TextsDatabase.gapString)[0], text);
+			Assert.Contains(TextsDatabase.GetAnswer(103), text);
+			run.Do("tap Item0/FavoritesItem.OnItemPressed", "wait 1", "tap Like/LikePanel.OnLikePressed", "until \"remove_favorite -> 1\"");
+			Assert.Equal(0, FavoritesDatabase.itemCount);
+
+			run.Do("tap FavoritesBoxUI.OnBackPressed", "tap LobbyUI.OnBackPressed", "wait 2");
+			Judging(run);
 			long question = run.scene.gameplay.GetCurrentRoundInfo().questionId;
 			long[] liked = { run.scene.hand.cards[0].card.id, run.scene.hand.cards[1].card.id };
 			run.Do("tap hand:0/CardLikePanel.OnShadowPressed", "tap hand:0/CardLikePanel.OnShadowPressed", "wait 0.5", "tap hand:0/CardLikePanel.OnLikePressed",
@@ -34,12 +49,9 @@ namespace Jobs
 				run.Post("/player_profile/get_favorites_by_profile_id", "profile_id=1").Trim('[', ']'));
 
 			run.Do("tap GameplayManager.OnLeavePressed", "tap PopupMessage.OnAcceptPressed", "until \"get_favorites_by_profile_id -> \"", "wait 2", "tap LobbyUI.OpenFavorites", "wait 2");
-			string text = run.scene.lobby.favorites.GetComponentInChildren<FavoritesItem>().myText.text;
+			text = run.scene.lobby.favorites.GetComponentInChildren<FavoritesItem>().myText.text;
 			Assert.StartsWith(TextsDatabase.GetQuestion(question).Split(TextsDatabase.gapString)[0], text);
 			Assert.Contains(TextsDatabase.GetAnswer(liked[0]), text);
-			run.Do("tap Item0/FavoritesItem.OnItemPressed", "wait 1", "tap Like/LikePanel.OnLikePressed", "until \"remove_favorite -> 1\"");
-			Assert.Equal(1, FavoritesDatabase.itemCount);
-			Assert.Equal(liked[1], FavoritesDatabase.GetEntry(0).answerId);
 		}
 
 		[Fact]
@@ -198,8 +210,7 @@ namespace Jobs
 		{
 			using JobRun run = new JobRun(1);
 			CameraTest test = run.scene.cameraTest;
-			test.gameObject.SetActive(true);
-			run.Do("wait 1");
+			run.Do("camera-test", "wait 1");
 			WebCamTexture feed = (WebCamTexture)test.cameraTarget.texture;
 			Assert.True(feed.isPlaying && feed.width > 0);
 			Assert.True(run.Logged("Started"));
