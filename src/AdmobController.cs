@@ -271,13 +271,18 @@ public class AdmobController : MonoBehaviour {
     }
 
     /// <summary>
-    /// Polls every frame with no timeout until the general interstitial loads, then shows it.
+    /// Polls every frame with no timeout until the general interstitial loads, then shows it;
+    /// ads turned off meanwhile end the wait with nothing shown.
     /// </summary>
     protected IEnumerator WaitForStartupAd() {
         var isLoaded = false;
-        while (!isLoaded) {
+        while (!isLoaded && allowAds) {
             isLoaded = interstitial == null ? false : interstitial.IsLoaded();
             yield return new WaitForEndOfFrame();
+        }
+
+        if (!allowAds) {
+            yield break;
         }
 
         // Set just before showing, so the ad covering the app is not treated as a pause.

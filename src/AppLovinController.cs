@@ -75,13 +75,18 @@ public class AppLovinController : MonoBehaviour {
     }
 
     /// <summary>
-    /// Polls every frame with no timeout until a preloaded interstitial exists.
+    /// Polls every frame with no timeout until a preloaded interstitial exists; ads turned off
+    /// meanwhile end the wait with nothing shown.
     /// </summary>
     protected IEnumerator WaitForStartupAd() {
         var isLoaded = false;
-        while (!isLoaded) {
+        while (!isLoaded && allowAds) {
             isLoaded = AppLovin.HasPreloadedInterstitial();
             yield return new WaitForEndOfFrame();
+        }
+
+        if (!allowAds) {
+            yield break;
         }
 
         Logger.Log("Startup loaded", LoggingType.Regular);

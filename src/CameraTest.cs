@@ -23,6 +23,12 @@ public class CameraTest : MonoBehaviour {
         StartCoroutine(WaitForCameraToPlay());
     }
 
+    void OnDestroy() {
+        if (w != null) {
+            w.Stop();
+        }
+    }
+
     protected IEnumerator WaitForCameraToPlay() {
         // Waits for a real frame so the texture has its true size before SetNativeSize.
         while (!w.didUpdateThisFrame) {

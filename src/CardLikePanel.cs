@@ -44,9 +44,9 @@ public class CardLikePanel : LikePanel
             // finishes, so half-visible buttons can't be pressed.
             SetButtonsEnabled(false);
         }
-        // Kills tweens on the transform only; the fade runs on alphaGroup, so an earlier alpha
-        // fade is not stopped here.
+        // An earlier fade is stopped, so its completion can't re-enable the buttons.
         this.transform.DOKill();
+        alphaGroup.DOKill();
         alphaGroup.DOFade(visible ? 1 : 0, showTime).OnComplete(() =>
         {
             SetButtonsEnabled(visible);

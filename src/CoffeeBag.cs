@@ -24,6 +24,8 @@ public class CoffeeBag : MonoBehaviour
 
 	public float flyTime = 2f;
 
+	protected Sequence squeezeSequence;
+
 	void Update()
 	{
 		
@@ -38,7 +40,9 @@ public class CoffeeBag : MonoBehaviour
 		bagImage.transform.localScale = Vector3.one;
 		bagImage.transform.localEulerAngles = Vector3.zero;
 		
-		// Kills running tweens so none moves the bag or seeds after the reset.
+		// Kills running tweens and a pending squeeze so none moves the bag or seeds after the reset.
+		CancelInvoke("Squeeze");
+		squeezeSequence.Kill();
 		bagImage.DOKill();
 		for (var i = 0; i < seeds.Length; i++)
 		{
@@ -64,7 +68,7 @@ public class CoffeeBag : MonoBehaviour
 	
 	protected void Squeeze()
 	{
-		Sequence seq = DOTween.Sequence();
+		Sequence seq = squeezeSequence = DOTween.Sequence();
 		seq.Append(bagImage.DOLocalRotate(new Vector3(0f, 0f, spitAngle), squeezeTime).SetEase(Ease.OutBack));
 		// This delay applies to the whole sequence, holding the squeeze back by 70% of
 		// squeezeTime.

@@ -65,7 +65,7 @@ public class ConfigLoader : MonoBehaviour
         
         // On error the download is retried with the delay growing by 1.5 s each time (0, 1.5, 3,
         // ...), with no limit.
-        WWW www = new WWW(configUrl);
+        using WWW www = new WWW(configUrl);
         yield return www;
 
         if (www.error == null)

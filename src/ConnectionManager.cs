@@ -24,7 +24,7 @@ public class ConnectionManager : MonoBehaviour
 	protected ResponseActionDelegate socketMessageReceived;
 
 	/// <summary>
-	/// Adding a handler twice keeps one copy, since Server subscribes on every Init.
+	/// Adding a handler twice keeps one copy.
 	/// </summary>
 	public event ResponseActionDelegate OnSocketMessageReceived
 	{

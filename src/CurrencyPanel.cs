@@ -142,6 +142,13 @@ public class CurrencyPanel : MonoBehaviour
 	}
 
 
+	void OnDestroy()
+	{
+		CurrencyManager.coffeeChangedDelegate -= OnCoffeeUpdated;
+		CurrencyManager.cupsChangedDelegate -= OnCupsUpdated;
+	}
+
+
 	public void UpdateLabel(Text label, int value)
 	{
 		label.text = value.ToString();

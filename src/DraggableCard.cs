@@ -76,14 +76,13 @@ public class DraggableCard : DraggableObject
 
     /// <summary>
     /// Always returns true. On release the card sticks to a free area, or it returns to the hand
-    /// with its old zOrder.
+    /// with its old zOrder; a release without a drag is a tap.
     /// </summary>
     public override bool StopDrag(Vector3 position)
     {
         if (isDragging)
         {
             isDragging = false;
-            OnRelease();
             if (currentArea == null)
             {
                 ReturnCard();
@@ -95,6 +94,10 @@ public class DraggableCard : DraggableObject
                     ReturnCard();
                 }
             }
+        }
+        else
+        {
+            OnRelease();
         }
         return true;
     }

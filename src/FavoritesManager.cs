@@ -109,6 +109,10 @@ public class FavoritesManager : MonoBehaviour {
 	}
 
 	public void RemoveEntry( FavoritesEntry entry ) {
+		// The like panel's unlike has removed it from the database already.
+		if( FavoritesDatabase.ContainsEntry( entry ) ) {
+			FavoritesDatabase.RemoveEntry( entry );
+		}
 		GeneratePages();
 
 		for( int i = 0; i < blocks.Length; i++ ) {

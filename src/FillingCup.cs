@@ -60,6 +60,11 @@ public class FillingCup : MonoBehaviour
 	
 	public void ShowCup(TweenCallback callback, float delay = 0f)
 	{
+		// A pour still running is stopped first, so its stream and callback don't run twice.
+		CancelInvoke("StartStream");
+		cupImage.DOKill();
+		stream.DOKill();
+		stream.rectTransform.DOKill();
 		ResetCup();
 		this.callback = callback;
 

@@ -78,16 +78,14 @@ public class FriendsInviteUI : MonoBehaviour {
 		if(selectedPlayers.Contains(playerNumber)) {
 			views[playerNumber].selectionOverlay.alpha = 0f;
 			selectedPlayers.Remove(playerNumber);
-		} else {
+		} else if(selectedPlayers.Count < 4) {
 			views[playerNumber].selectionOverlay.alpha = 1f;
 			selectedPlayers.Add(playerNumber);
 		}
 
-		// Four or more selections enable Next; there is no upper cap, so more than four ids can be
-		// passed on.
+		// A fifth pick is refused, so Next is enabled at exactly four.
 		nextButton.interactable = selectedPlayers.Count >= 4;
-		// The localized string takes the remaining count as {0}; it goes negative once more than
-		// four are picked.
+		// The localized string takes the remaining count as {0}.
 		headerText.text = string.Format(LocalizationDatabase.GetLocalizedString("lobby_invite_friends"), 4 - selectedPlayers.Count);
 	}
 
@@ -128,9 +126,8 @@ public class FriendsInviteUI : MonoBehaviour {
 				pv.maxScale = Vector3.one * 0.65f;
 
 				views.Add(pv);
-				// Only pooled views subscribe to onPressed in Awake; views created here get a
-				// number but no press handler.
 				views[i].playerNumber = i;
+				pv.onPressed += OnPlayerPressed;
 				pv.transform.SetAsLastSibling();
 				// Keeps the invite button after every view so it stays at the end of the grid.
 				inviteButton.transform.SetAsLastSibling();

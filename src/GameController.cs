@@ -166,7 +166,7 @@ public class GameController : MonoBehaviour
 		Logger.Log("Started " + sessionId + " " + session);
 
 		// A null session still opens the gameplay view, but the event data below reads
-		// session.data and needs a non-null session.
+		// session.data, so with no session no event is sent.
 		if(session != null)
 		{
 			if(waitingSessions.ContainsKey(sessionId))
@@ -176,6 +176,10 @@ public class GameController : MonoBehaviour
 				activeSessions.Add(sessionId, session);
 			
 			gameplay.OnSessionStarted(session);
+		}
+		else
+		{
+			return;
 		}
 
 		int playedEvent = (int)GameEvent.SessionStarted;

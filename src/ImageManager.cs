@@ -6,6 +6,7 @@ using WyrmTale;
 
 public class ImageManager {
 	public static string uploadUrl = "http://uploads.ru/api?resize_width={0}&upload";
+	protected const int uploadAttempts = 3;
 
 	public static void UploadImage(Texture2D texture, float width, ScreenshotTakenDelegate callback = null) {
 		// The texture is encoded to PNG now, on the calling frame; the coroutine needs a live
@@ -13,7 +14,7 @@ public class ImageManager {
 		DelayManager.instance.StartCoroutine(UploadImageCoroutine(texture.EncodeToPNG(), width, callback));
 	}
 	
-	protected static IEnumerator UploadImageCoroutine(byte[] payload, float width, ScreenshotTakenDelegate callback) {
+	protected static IEnumerator UploadImageCoroutine(byte[] payload, float width, ScreenshotTakenDelegate callback, int attempt = 1) {
 		Logger.Log("UPLOADING STARTED");
 		string url = string.Format(uploadUrl, width);
 		WWWForm form = new WWWForm();
@@ -102,13 +103,16 @@ public class ImageManager {
 			size = j.ToJSON("data").ToFloat("img_width");
 		}
 
-		// Any failure or width mismatch restarts the upload with the same payload and no retry
-		// limit; callback fires only on a matching width.
+		// Any failure or width mismatch restarts the upload with the same payload a second later, up
+		// to uploadAttempts tries in all; callback fires only on a matching width.
 		if(size != width) {
 			Logger.Log("Invalid image size");
-			DelayManager
-					.instance.StartCoroutine(UploadImageCoroutine(payload, width,
-							callback));
+			if(attempt < uploadAttempts) {
+				yield return new WaitForSeconds(1f);
+				DelayManager
+						.instance.StartCoroutine(UploadImageCoroutine(payload, width,
+								callback, attempt + 1));
+			}
 			yield break;
 		}
 
@@ -176,7 +180,9 @@ public class ImageManager {
 		yield return www;
 
 		if(www.error == null) {
-			callback(Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), Vector2.one * 0.5f));
+			// Each read of www.texture makes a new texture, so it is read once.
+			Texture2D texture = www.texture;
+			callback(Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.one * 0.5f));
 		} else {
 			Logger.LogError(www.error);
 		}

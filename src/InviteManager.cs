@@ -89,7 +89,9 @@ public class InviteManager
             // The inviter's profile is loaded first so the popup can show their name.
             ProfileDatabase.GetProfileDataAsync(invitations[minSession].inviteId, () => 
             {
-                ShowInvitationMessage(invitations[minSession].sessionId, invitations[minSession].inviteId);
+                // A refetch may have cleared the list meanwhile; it checks the invite again.
+                if (invitations.ContainsKey(minSession))
+                    ShowInvitationMessage(invitations[minSession].sessionId, invitations[minSession].inviteId);
             });
         }
     }

@@ -141,8 +141,9 @@ public class LocalizationDatabase : MonoBehaviour
         foreach(KeyValuePair<string, string> entry in escapeMap)
         {
             // Placeholders have the form "_(n)_" and hold no comma or newline, so the split below
-            // cannot cut a quoted cell apart.
-            response = response.Replace(entry.Value, entry.Key);
+            // cannot cut a quoted cell apart. The quotes are replaced too, so a cell's text is never
+            // replaced inside another cell.
+            response = response.Replace("\"" + entry.Value + "\"", entry.Key);
         }
 
         /*
@@ -291,10 +292,12 @@ public class LocalizationDatabase : MonoBehaviour
 	{
 		LocalizationEntry entry = currentLocalization.GetEntry(id);
 
-		if(entry == null)
+		// GetEntry gives Blank for an unknown id: once data is loaded the default table is tried,
+		// and an id missing from both is logged and returned. Before loading Blank's text is given.
+		if(entry == LocalizationEntry.Blank && instance.localizations != null)
 			entry = defaultLocalization.GetEntry(id);
 
-		if(entry != null)
+		if(entry != LocalizationEntry.Blank || instance.localizations == null)
 			return entry.text;
 
 		Logger.LogError("No text for key " + id, LoggingType.Regular);
@@ -352,7 +355,7 @@ public class Localization
 
 		JSON[] jsonEntries = data.ToArray<JSON>("items");
 		for(int i = 0; i < jsonEntries.Length; i++)
-			entries.Add(jsonEntries[i].ToString("id"), new LocalizationEntry(jsonEntries[i]));
+			entries[jsonEntries[i].ToString("id")] = new LocalizationEntry(jsonEntries[i]);
 	}
 
 	public static Localization Blank

@@ -91,6 +91,8 @@ public class PlayerView : MonoBehaviour
 
 	protected void Init(long id)
 	{
+		isAvatarLoaded = false;
+		isNameLoaded = false;
 		playerAvatar.sprite = ProfileDatabase.DefaultAvatar;
 		playerName.text = string.Empty;
 
@@ -118,7 +120,7 @@ public class PlayerView : MonoBehaviour
 			return;
 		}
 
-		// Name and avatar are each applied once; later updates do not overwrite them.
+		// Name and avatar are each applied once per id; later updates do not overwrite them.
 		if (!isNameLoaded && entry.name != string.Empty)
 		{
 			playerName.text = entry.name;
@@ -156,10 +158,12 @@ public class PlayerView : MonoBehaviour
 	protected IEnumerator WaitForAvatar()
 	{
 		ProfileDatabaseEntry entry = ProfileDatabase.GetProfileEntry(profileId);
-		// Polls every half second and calls OnProfileDataUpdated again once the sprite appears.
+		// Polls every half second and calls OnProfileDataUpdated again once the sprite appears;
+		// stops when the view is cleared.
 		while (entry.sprite == null)
 		{
 			entry = ProfileDatabase.GetProfileEntry(profileId);
+			if (entry == null) yield break;
 
 			yield return new WaitForSeconds(0.5f);
 		}

@@ -109,6 +109,10 @@ public class ScreenCapturer : MonoBehaviour
 
         // RGB24 without mipmaps is enough for a flat profile photo. The alpha channel is
         // discarded.
+        if (snap != null)
+        {
+            Destroy(snap);
+        }
         snap = new Texture2D((int)square.width, (int)square.height, TextureFormat.RGB24, false);
         Color[] matrix = webcam.GetPixels((int)square.x, (int)square.y, (int)square.width, (int)square.height);
         if (rotate)

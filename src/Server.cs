@@ -105,6 +105,7 @@ public void Init(ValueChangedCallback onConnectedToServer)
 	AddCallback(SocketEventCallback.OnJoinedServer, onConnectedToServer);
 
 	connection.Init();
+	connection.OnSocketMessageReceived -= OnSocketMessageReceived;
 	connection.OnSocketMessageReceived += OnSocketMessageReceived;
 }
 
@@ -279,7 +280,7 @@ protected void InvokeCallback(ValueChangedCallback callback, NetworkEventArgs ar
 public void RegisterPlayer(string playerName, string imageUrl, ValueChangedCallback callback)
 {
 	string url = string.Format("/player_profile/registration");
-	string values= string.Format("username={0}&picture_link={1}", playerName, imageUrl);
+	string values= string.Format("username={0}&picture_link={1}", Uri.EscapeDataString(playerName), Uri.EscapeDataString(imageUrl ?? string.Empty));
 	connection.Post(url, Encoding.ASCII.GetBytes(values), 
 		(responce)=>
 		{
@@ -290,7 +291,7 @@ public void RegisterPlayer(string playerName, string imageUrl, ValueChangedCallb
 public void UpdatePlayerData(long profileId, string playerName, string imageUrl, ValueChangedCallback callback = null)
 {
 	string url = string.Format("/player_profile/modify_data");
-	string values = string.Format("profile_id={0}&username={1}&picture_link={2}", profileId, playerName, imageUrl);
+	string values = string.Format("profile_id={0}&username={1}&picture_link={2}", profileId, Uri.EscapeDataString(playerName), Uri.EscapeDataString(imageUrl ?? string.Empty));
 	connection.Post(url, Encoding.ASCII.GetBytes(values), 
 		(responce)=>
 		{
@@ -392,8 +393,15 @@ public void AddBot(long sessionId, ValueChangedCallback callback)
 {
 	string url = string.Format("add_bot={0}" , sessionId);
 
+	// The session info is asked for once the server tells of the new player list.
+	ValueChangedCallback onPlayersChanged = null;
+	onPlayersChanged = (a) =>
+	{
+		RemoveCallback(SocketEventCallback.OnSessionDataChanged, onPlayersChanged);
+		GetSessionInfo(sessionId, callback);
+	};
+	AddCallback(SocketEventCallback.OnSessionDataChanged, onPlayersChanged);
 	connection.SendSockjsMessage(url);
-	GetSessionInfo(sessionId, callback);
 }
 
 public void LeaveSession(long profileId, long sessionId)
@@ -663,7 +671,7 @@ public void GetProfileIdByFacebook(string facebookId, ValueChangedCallback callb
 
 public void SubscribeForFriendInvited(ValueChangedCallback callback)
 {
-	callbacks.Add(SocketEventCallback.OnInvitedToGame, callback);
+	AddCallback(SocketEventCallback.OnInvitedToGame, callback);
 }
 
 #region NEW_CARDS

@@ -62,7 +62,7 @@ public class SettingsUI : BoxUI
         }
 
         //SETTING FACEBOOK
-        if (PlayerPrefs.HasKey("settings_notifications"))
+        if (PlayerPrefs.HasKey("settings_facebook"))
         {
             facebookToggle.isOn = PlayerPrefs.GetInt("settings_facebook") == 1 ? true : false;
         }

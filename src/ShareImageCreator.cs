@@ -45,6 +45,10 @@ public class ShareImageCreator : MonoBehaviour
         int width = shareCamera.targetTexture.width;
         int height = (int)(width * imageRatio);
 
+        if (uploadTexture != null)
+        {
+            Destroy(uploadTexture);
+        }
         uploadTexture = new Texture2D(width, height);
         uploadTexture.ReadPixels(new Rect(0, (width - height) / 2f, width, height), 0, 0);
         uploadTexture.Apply();

@@ -42,7 +42,12 @@ public class ShopList : MonoBehaviour
         if (items.Length != itemsData.Length)
         {
             ShopListItem[] newItems = new ShopListItem[itemsData.Length];
-            items.CopyTo(newItems, 0);
+            Array.Copy(items, newItems, Mathf.Min(items.Length, newItems.Length));
+            // Items past the new count are no longer listed.
+            for (int i = newItems.Length; i < items.Length; i++)
+            {
+                Destroy(items[i].gameObject);
+            }
 
             items = newItems;
         }

@@ -114,16 +114,21 @@ public class SoundManager : MonoBehaviour
             AudioClip clip = sound.clip;
             if (clip != null)
             {
+                // A fade-out still running on this source would stop the new playback.
+                source.DOKill();
                 source.clip = clip;
+                source.loop = loop;
+                // With everything muted the sound plays silent.
+                float volume = muteAll ? 0f : sound.volume;
                 if (fade)
                 {
                     source.volume = 0f;
                     // Fades from silence to the sound's own volume over its fade-in time.
-                    source.DOFade(sound.volume, sound.fadeInTime);
+                    source.DOFade(volume, sound.fadeInTime);
                 }
                 else
                 {
-                    source.volume = sound.volume;
+                    source.volume = volume;
                 }
                 source.time = sound.startTime;
                 source.Play();
@@ -133,7 +138,7 @@ public class SoundManager : MonoBehaviour
 
     public static void StopSound(string name, bool fade = true)
     {
-        Sound s = instance.GetSound(name);
+        Sound s = instance.GetSound(name, false);
         if (s != null)
         {
             StopSound(s, fade);
@@ -142,7 +147,7 @@ public class SoundManager : MonoBehaviour
 
     public static void StopSound(SoundClip type, bool fade = true)
     {
-        Sound s = instance.GetSound(type);
+        Sound s = instance.GetSound(type, false);
         if (s != null)
         {
             StopSound(s, fade);
@@ -183,7 +188,7 @@ public class SoundManager : MonoBehaviour
             return;
         }
         AudioSource source = instance.GetSourcePlaying(s.clip);
-        if (source != null)
+        if (source != null && source.isPlaying)
         {
             StopSound(s, fade);
         }
@@ -240,11 +245,15 @@ public class SoundManager : MonoBehaviour
         return _source;
     }
 
-    protected Sound GetSound(SoundClip type)
+    /// <summary>
+    /// With playableOnly false a sound whose category is switched off is found too, so it can be
+    /// stopped.
+    /// </summary>
+    protected Sound GetSound(SoundClip type, bool playableOnly = true)
     {
         foreach (Sound s in sounds)
         {
-            if (s.type == type && CanPlaySound(s))
+            if (s.type == type && (!playableOnly || CanPlaySound(s)))
             {
                 return s;
             }
@@ -253,11 +262,11 @@ public class SoundManager : MonoBehaviour
         return null;
     }
 
-    protected Sound GetSound(string name)
+    protected Sound GetSound(string name, bool playableOnly = true)
     {
         foreach (Sound s in sounds)
         {
-            if (s.name == name && CanPlaySound(s))
+            if (s.name == name && (!playableOnly || CanPlaySound(s)))
             {
                 return s;
             }

@@ -80,6 +80,7 @@ public class StatusCloud : MonoBehaviour
         hammerCenter.DOKill();
         hammerHandle.DOKill();
         transform.DOKill();
+        zzz.DOKill();
         imageSequence.Kill();
         cloudSequence.Kill();
     }
@@ -432,8 +433,7 @@ public class StatusCloud : MonoBehaviour
 
     public void SetHammerVisible(bool visible, float delay = 0)
     {
-        // Unlike SetDotsVisible, earlier hammer tweens are not killed here, so this scale runs
-        // alongside any that are still going.
+        hammerCenter.DOKill();
         hammerCenter.DOScale(visible? Vector3.one: Vector3.zero, showTime).SetDelay(delay);
     }
     

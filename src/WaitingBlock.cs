@@ -129,6 +129,7 @@ public class WaitingBlock : MonoBehaviour
         if (this.rotateSequence != null)
         {
             rotateSequence.Complete();
+            rotateSequence.Kill();
         }
         
         this.rotateSequence = DOTween.Sequence();
@@ -177,10 +178,10 @@ public class WaitingBlock : MonoBehaviour
     protected void InitCaption(int blockIndex)
     {
         // Indexes 0 and 1 are kept for the primary captions, chosen by waitForPlayers or by
-        // SwitchToJudge; random captions come from index 2 upward. The loop never ends if only one
-        // index is available (captionTexts.Length of 3).
+        // SwitchToJudge; random captions come from index 2 upward. With only index 2 available
+        // (captionTexts.Length of 3) it is repeated.
         int random = UnityEngine.Random.Range(2, captionTexts.Length);
-        while (random == currentCaption)
+        while (random == currentCaption && captionTexts.Length > 3)
         {
             random = UnityEngine.Random.Range(2, captionTexts.Length);
         }

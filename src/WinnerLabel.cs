@@ -91,7 +91,7 @@ public class WinnerLabel : MonoBehaviour
 
         if (leftGoat.enabled)
         {
-            // Loops without end; Fold completes it, and completing an endless loop has no effect.
+            // Loops without end until Fold kills it.
             hoverTween = ribbon.rectTransform.DOLocalMoveY(10, showTime * 4).SetRelative().SetLoops(-1, LoopType.Yoyo);
         }
     }
@@ -109,7 +109,7 @@ public class WinnerLabel : MonoBehaviour
     protected void Fold()
     {
         ribbon.rectTransform.DOScale(Vector3.zero, this.showTime).SetEase(Ease.Linear);
-        if (hoverTween != null) hoverTween.Complete();
+        if (hoverTween != null) hoverTween.Kill();
     }
 
     public void Hide(float delay = 0)

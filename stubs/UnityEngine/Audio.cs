@@ -9,6 +9,7 @@ namespace UnityEngine
 	{
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
+		public bool loop { get; set; }
 		// Playback position in seconds.
 		public float time { get; set; }
 		public bool playOnAwake { get; set; } = true;

@@ -10,13 +10,14 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	public class WWW
+	public class WWW : IDisposable
 	{
 		static readonly HttpClient client = new HttpClient(new HttpClientHandler { AutomaticDecompression = DecompressionMethods.All });
 
 		volatile bool done;
 		byte[] result = new byte[0];
 		string failure;
+		readonly System.Threading.CancellationTokenSource cancel = new System.Threading.CancellationTokenSource();
 
 		public string url { get; }
 
@@ -41,7 +42,7 @@ namespace UnityEngine
 					foreach (var h in headers)
 						if (!request.Headers.TryAddWithoutValidation(h.Key, h.Value) && request.Content != null)
 							request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
-				using (var response = await client.SendAsync(request))
+				using (var response = await client.SendAsync(request, cancel.Token))
 				{
 					result = await response.Content.ReadAsByteArrayAsync();
 					if (!response.IsSuccessStatusCode)
@@ -54,6 +55,9 @@ namespace UnityEngine
 			}
 			done = true;
 		}
+
+		// Cancels a request still running.
+		public void Dispose() { cancel.Cancel(); }
 
 		public bool isDone { get { return done; } }
 		// Null on success.

@@ -93,6 +93,8 @@ namespace Jobs
 			using JobRun run = JobRun.Registered(1).Do("tap GameController.OnRandomPressed", StartRandomGame, "until \"Game is beginning!\"", "play", "wait 8");
 			Assert.True(run.scene.game.lobbyRoot.gameObject.activeSelf);
 			Assert.False(run.scene.game.gameplayRoot.gameObject.activeSelf);
+			// the game-win label's hover ended with the label
+			Assert.False(DG.Tweening.DOTween.IsTweening(run.scene.gameplay.winnerLabel.ribbon.rectTransform));
 
 			run.Do("tap GameController.OnRandomPressed", StartRandomGame, "until \"Game is beginning!\"", "wait 2",
 				"tap GameplayManager.OnLeavePressed", "tap PopupMessage.OnAcceptPressed", "until \">> leave_game_session\"", "wait 2");
@@ -104,18 +106,28 @@ namespace Jobs
 		public void Job08_FriendsGameInvitesFourPickedFriends()
 		{
 			using JobRun run = new JobRun(1).Do("until \"You entered in lobby\"", "wait 1");
-			long eve = long.Parse(run.Post("/player_profile/registration", "username=Eve&picture_link=none"));
-			run.Post("/player_profile/change_facebook_id", "profile_id=" + eve + "&facebook_id=fb_eve");
+			// seven friends: one more than the scene's six friend views
+			long[] others = new[] { "Eve", "Fay", "Gus", "Hal" }.Select(name => long.Parse(run.Post("/player_profile/registration", "username=" + name + "&picture_link=none"))).ToArray();
+			foreach (long other in others)
+				run.Post("/player_profile/change_facebook_id", "profile_id=" + other + "&facebook_id=fb_" + other);
 			Facebook.Unity.FB.stubUserId = "fb_1";
-			Facebook.Unity.FB.stubFriendIds.AddRange(new[] { "fb_2", "fb_3", "fb_777", "fb_4", "fb_eve" });
+			Facebook.Unity.FB.stubFriendIds.AddRange(new[] { "fb_2", "fb_3", "fb_777", "fb_4" }.Concat(others.Select(other => "fb_" + other)));
 			run.Do(
 				"tap GameController.OnFriendsPressed", "tap PopupMessage.OnAcceptPressed", "wait 1", "tap ModeSelector.OnModePressed 1", "wait 2");
-			Assert.Equal(new long[] { 2, 3, 4, eve }, ProfileDatabase.GetFacebookFriends().OrderBy(id => id));
+			Assert.Equal(new long[] { 2, 3, 4 }.Concat(others), ProfileDatabase.GetFacebookFriends().OrderBy(id => id));
 
+			FriendsInviteUI invite = run.scene.lobby.game.inviteFriends;
 			run.Do("tap Friend0/PlayerView.OnButtonPressed", "tap Friend1/PlayerView.OnButtonPressed", "tap Friend2/PlayerView.OnButtonPressed");
-			Assert.False(run.scene.lobby.game.inviteFriends.nextButton.interactable);
-			run.Do("tap Friend3/PlayerView.OnButtonPressed", "tap FriendsInviteUI.OnNextPressed", "until \"Success available games for creator\"", "wait 2");
-			Assert.All(new long[] { 2, 3, 4, eve }, friend => Assert.Equal("[\"1\"]", run.Post("/player_profile/get_friendly_invitations", "profile_id=" + friend)));
+			Assert.False(invite.nextButton.interactable);
+			// the seventh view is made for the list; its button picks the fourth friend, and a fifth pick is refused
+			invite.views[6].OnButtonPressed();
+			Assert.True(invite.nextButton.interactable);
+			run.Do("tap Friend3/PlayerView.OnButtonPressed");
+			Assert.Equal(0f, invite.views[3].selectionOverlay.alpha);
+			long[] picked = new[] { 0, 1, 2, 6 }.Select(i => invite.views[i].profileId).ToArray();
+			run.Do("tap FriendsInviteUI.OnNextPressed", "until \"Success available games for creator\"", "wait 2");
+			Assert.All(picked, friend => Assert.Equal("[\"1\"]", run.Post("/player_profile/get_friendly_invitations", "profile_id=" + friend)));
+			Assert.Equal("[]", run.Post("/player_profile/get_friendly_invitations", "profile_id=" + invite.views[3].profileId));
 		}
 
 		[Fact]

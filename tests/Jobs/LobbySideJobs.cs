@@ -2,6 +2,7 @@
 // remote config, the rate prompt, localization, sound, backgrounds, debug keys and the camera test.
 using System;
 using System.Linq;
+using System.Text.Json;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
@@ -27,13 +28,17 @@ namespace Jobs
 		[Fact]
 		public void Job11_LikedAnswersReachTheFavoritesSideAndOneIsRemoved()
 		{
-			// Stored before the launch: the side opened from the lobby at first entry shows it, then it is removed.
+			// Stored before the launch: the side opened from the lobby at first entry shows them, then they are removed,
+			// one from the side itself and one with its like panel.
 			using JobRun run = new JobRun(1);
 			run.Post("/player_profile/set_favorite", "profile_id=1&question_id=2&answer_id=103");
+			run.Post("/player_profile/set_favorite", "profile_id=1&question_id=3&answer_id=303");
 			run.Do("until \"You entered in lobby\"", "wait 2", "tap LobbyUI.OpenFavorites", "wait 2");
 			string text = run.scene.lobby.favorites.GetComponentInChildren<FavoritesItem>().myText.text;
 			Assert.StartsWith(TextsDatabase.GetQuestion(2).Split(TextsDatabase.gapString)[0], text);
 			Assert.Contains(TextsDatabase.GetAnswer(103), text);
+			run.Do("tap Item1/FavoritesItem.RemoveSelf", "until \"remove_favorite -> 1\"", "wait 1");
+			Assert.Equal(1, FavoritesDatabase.itemCount);
 			run.Do("tap Item0/FavoritesItem.OnItemPressed", "wait 1", "tap Like/LikePanel.OnLikePressed", "until \"remove_favorite -> 1\"");
 			Assert.Equal(0, FavoritesDatabase.itemCount);
 
@@ -116,10 +121,12 @@ namespace Jobs
 		public void Job15_PhotoSideChangesPhotoAndName()
 		{
 			using JobRun run = new JobRun(2).Do("until \"You entered in lobby\"", "wait 1", "tap LobbyUI.ShowPhoto", "wait 1",
-				"set PhotoBoxUI.nameInput.text Benny", "tap ScreenCapturer.ToggleCapture", "wait 0.5", "tap ScreenCapturer.ToggleCapture",
+				"set PhotoBoxUI.nameInput.text \"Benny & Zoë\"", "tap ScreenCapturer.ToggleCapture", "wait 0.5", "tap ScreenCapturer.ToggleCapture",
 				"wait 0.5", "tap PhotoBoxUI.OnDonePressed", "until \"modify_data -> 1\"", "wait 1");
-			Assert.Contains("\"username\":\"Benny\",\"picture_link\":\"" + run.server.Url + "/img/u", run.Get("/player_profile/common_info/2"));
-			Assert.Equal("Benny", ProfileDatabase.GetProfileEntry(2).name);
+			JsonElement stored = JsonDocument.Parse(run.Get("/player_profile/common_info/2")).RootElement;
+			Assert.Equal("Benny & Zoë", stored.GetProperty("username").GetString());
+			Assert.StartsWith(run.server.Url + "/img/u", stored.GetProperty("picture_link").GetString());
+			Assert.Equal("Benny & Zoë", ProfileDatabase.GetProfileEntry(2).name);
 		}
 
 		[Fact]

@@ -1,6 +1,8 @@
 // The network client and the databases the jobs rest on, against the server stand-in.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -76,6 +78,33 @@ namespace RuleTests
 			finally
 			{
 				FavoritesDatabase.onDatabaseLoaded -= onLoaded;
+				Host.Reset();
+			}
+		}
+
+		[Fact]
+		public void FailedImageUploadIsTriedThreeTimesThenGivenUp()
+		{
+			Host.Reset();
+			TextWriter console = Console.Out;
+			StringWriter log = new StringWriter();
+			string url = ImageManager.uploadUrl;
+			ImageManager.uploadUrl = Stand.Url + "/no_upload_here?resize_width={0}";
+			bool called = false;
+			Func<int> attempts = () => Regex.Matches(log.ToString(), "UPLOADING STARTED").Count;
+			Console.SetOut(log);
+			try
+			{
+				ImageManager.UploadImage(new Texture2D(4, 4), 256, u => called = true);
+				Assert.True(Host.RunUntil(() => attempts() >= 3, 30));
+				Host.Run(3f);
+				Assert.Equal(3, attempts());
+				Assert.False(called);
+			}
+			finally
+			{
+				Console.SetOut(console);
+				ImageManager.uploadUrl = url;
 				Host.Reset();
 			}
 		}

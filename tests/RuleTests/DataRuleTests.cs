@@ -78,12 +78,14 @@ namespace RuleTests
 			Assert.Equal("The judge picks the funniest answer, so make them laugh.", LocalizationDatabase.GetLocalizedString("hint_2"));
 			Assert.Equal("Drag a card onto the empty slot to play it.", LocalizationDatabase.GetLocalizedString("hint_1"));
 
-			LoadSheet("id,text\r\nplain,Just text\r\ncommas,\"One, two, three\"\r\nsame,\"One, two, three\"\r\nlast,\"x,y\"");
+			LoadSheet("id,text\r\nplain,Just text\r\ncommas,\"One, two, three\"\r\nsame,\"One, two, three\"\r\nlonger,\"Count: One, two, three, four\"\r\nlast,\"x,y\"");
 			Assert.Equal("Just text", LocalizationDatabase.GetLocalizedString("plain"));
 			Assert.Equal("One, two, three", LocalizationDatabase.GetLocalizedString("commas"));
 			Assert.Equal("One, two, three", LocalizationDatabase.GetLocalizedString("same"));
+			Assert.Equal("Count: One, two, three, four", LocalizationDatabase.GetLocalizedString("longer"));
 			Assert.Equal("x,y", LocalizationDatabase.GetLocalizedString("last"));
-			Assert.Equal(LocalizationDatabase.NotLoadedText, LocalizationDatabase.GetLocalizedString("id"));
+			// an id the sheet lacks comes back as itself
+			Assert.Equal("id", LocalizationDatabase.GetLocalizedString("id"));
 			// kept in the prefs: a restart reads the same table
 			PlayerPrefs.Reload();
 			Assert.Contains("One, two, three", PlayerPrefs.GetString("locale"));
@@ -123,6 +125,13 @@ namespace RuleTests
 				panel.mayUpdate = true;
 				Assert.Equal(("30", "5"), (panel.coffeeLabel.text, panel.cupsLabel.text));
 				Assert.Equal((30, 5), (panel.lastCoffeeCount, panel.lastCupsCount));
+
+				// a destroyed panel hears no more balances
+				UnityEngine.Object.Destroy(panel.gameObject);
+				Host.Step();
+				Func<Delegate, IEnumerable<object>> targets = d => d == null ? new object[0] : d.GetInvocationList().Select(h => h.Target);
+				Assert.DoesNotContain(panel, targets(CurrencyManager.coffeeChangedDelegate));
+				Assert.DoesNotContain(panel, targets(CurrencyManager.cupsChangedDelegate));
 			}
 			finally
 			{

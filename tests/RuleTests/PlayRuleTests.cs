@@ -225,6 +225,12 @@ namespace RuleTests
 			Assert.Equal(new[] { 0f, 180f, 0f }, hand.cards.Select(c => MathF.Round(c.card.flipOrigin.localEulerAngles.y)));
 			Assert.True(hand.draggableHand.isActive);
 			Assert.All(hand.cards, c => Assert.True(c.card.draggableCard.isActive));
+			// a touch released where it started is a tap: the face-down card turns up
+			DraggableCard tapped = hand.cards[1].card.draggableCard;
+			Assert.True(tapped.OnTouchEvent(TouchEvent.TouchStart, tapped.transform.position));
+			tapped.OnTouchEvent(TouchEvent.TouchEnd, tapped.transform.position);
+			Host.Run(1f);
+			Assert.Equal(0f, MathF.Round(tapped.card.flipOrigin.localEulerAngles.y));
 
 			// the judge's call: no new cards, not movable
 			Deal(hand, new long[] { 21, 22 }, null, false);
@@ -273,6 +279,11 @@ namespace RuleTests
 			block.SwitchToJudge();
 			Assert.True(Host.RunUntil(() => caption(2) == text[1], 2));
 			Assert.Equal(text[0], caption(0));
+
+			// with one caption past index 1 every other block shows it
+			block.captionTexts = block.captionTexts.Take(3).ToArray();
+			Assert.True(System.Threading.Tasks.Task.Run(() => block.Show(true)).Wait(5000));
+			Assert.Equal(new[] { text[2], text[2], text[2] }, new[] { caption(1), caption(2), caption(3) });
 			Host.Reset();
 		}
 	}
