@@ -109,7 +109,8 @@ public class FavoritesManager : MonoBehaviour {
 	}
 
 	public void RemoveEntry( FavoritesEntry entry ) {
-		// The like panel's unlike has removed it from the database already.
+		// A removal from the side takes the entry out of the database; after the like panel's
+		// unlike it is gone already.
 		if( FavoritesDatabase.ContainsEntry( entry ) ) {
 			FavoritesDatabase.RemoveEntry( entry );
 		}
