@@ -129,9 +129,8 @@ namespace RuleTests
 				// a destroyed panel hears no more balances
 				UnityEngine.Object.Destroy(panel.gameObject);
 				Host.Step();
-				Func<Delegate, IEnumerable<object>> targets = d => d == null ? new object[0] : d.GetInvocationList().Select(h => h.Target);
-				Assert.DoesNotContain(panel, targets(CurrencyManager.coffeeChangedDelegate));
-				Assert.DoesNotContain(panel, targets(CurrencyManager.cupsChangedDelegate));
+				Func<Delegate, bool> hears = d => d != null && d.GetInvocationList().Any(h => ReferenceEquals(h.Target, panel));
+				Assert.False(hears(CurrencyManager.coffeeChangedDelegate) || hears(CurrencyManager.cupsChangedDelegate));
 			}
 			finally
 			{
