@@ -21,20 +21,7 @@ public class ConnectionManager : MonoBehaviour
 {
 	public string serverUrl = "http://127.0.0.1:8080";
 
-	protected ResponseActionDelegate socketMessageReceived;
-
-	/// <summary>
-	/// Adding a handler twice keeps one copy.
-	/// </summary>
-	public event ResponseActionDelegate OnSocketMessageReceived
-	{
-		add
-		{
-			socketMessageReceived -= value;
-			socketMessageReceived += value;
-		}
-		remove { socketMessageReceived -= value; }
-	}
+	public event ResponseActionDelegate OnSocketMessageReceived;
 
 	protected ConcurrentQueue<Action> mainThreadActions = new ConcurrentQueue<Action>();
 
@@ -150,9 +137,9 @@ public class ConnectionManager : MonoBehaviour
 					mainThreadActions.Enqueue(() =>
 					{
 						Logger.Log("<< " + message, LoggingType.Socks);
-						if (socketMessageReceived != null)
+						if (OnSocketMessageReceived != null)
 						{
-							socketMessageReceived(message);
+							OnSocketMessageReceived(message);
 						}
 					});
 				}
