@@ -215,7 +215,7 @@ public class BackgroundManager : MonoBehaviour {
 
 		case ChangeAnimation.RotateZ:
 			s.Append(
-				frontImage.transform.DOLocalRotate(new Vector3(0, 0, angle*6*1), transitionTime, RotateMode.LocalAxisAdd).SetEase(Ease.InSine));
+				frontImage.transform.DOLocalRotate(new Vector3(0, 0, angle*6), transitionTime, RotateMode.LocalAxisAdd).SetEase(Ease.InSine));
 			s.Insert(0, frontImage.transform.DOScale(Vector3.zero, transitionTime).SetEase(Ease.InSine));
 			break;
 

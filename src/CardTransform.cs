@@ -57,8 +57,6 @@ public class CardTransform : MonoBehaviour
 
     public void MoveToAngle(float speedMultiplier = 1f)
     {
-        float a = transform.eulerAngles.z - angle;
-        a = Mathf.Abs(Util.ClampAngle(a));
         float time = AnimationManager.HandRotateTime * speedMultiplier;
         root.DOKill();
         root.DOLocalRotate(_angle, time).SetEase(Ease.Linear);

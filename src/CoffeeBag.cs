@@ -90,7 +90,7 @@ public class CoffeeBag : MonoBehaviour
 			Sequence seq = DOTween.Sequence();
 			// Launches spread over spitTime: with 4 seeds and spitTime 0.5, at 0, 0.125, 0.25 and
 			// 0.375 s.
-			seq.AppendInterval(i * 1f * spitTime / seeds.Length);
+			seq.AppendInterval(i * spitTime / seeds.Length);
 			seq.Append(seeds[i].DOScale(Vector3.one, flyTime * 0.25f));
 			seq.Join(seeds[i].DOMove(spitTarget.position, flyTime).SetEase(Ease.OutSine));
 			// Shrinks during the last quarter of the flight.

@@ -214,9 +214,7 @@ public class FavoritesItem : MonoBehaviour {
 				cursor.SetParent( panel );
 				cursor.localScale = Vector3.one;
 				cursor.localEulerAngles = Vector3.zero;
-				float border = 0.0f;
-
-				border += 10;
+				float border = 10;
 				cursor.sizeDelta = new Vector2( lineEnd.x - lineStart.x + border, myText.fontSize + border );
 				cursor.localPosition = new Vector2( lineStart.x + ( lineEnd.x - lineStart.x ) / 2.0f, lineStart.y + border * 0.25f );
 				// Placed first among the panel's children so it is drawn behind the text.

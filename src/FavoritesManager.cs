@@ -124,8 +124,7 @@ public class FavoritesManager : MonoBehaviour {
 	}
 
 	public float GetItemHeight( string text ) {
-	  var textHeight = Mathf.Max( minItemHeight, generator.GetPreferredHeight( text, settings ) + itemInnerLayout.padding.top + itemInnerLayout.padding.bottom );
-		return textHeight;
+		return Mathf.Max( minItemHeight, generator.GetPreferredHeight( text, settings ) + itemInnerLayout.padding.top + itemInnerLayout.padding.bottom );
 	}
 
 	public void Init() {
@@ -169,8 +168,7 @@ public class FavoritesManager : MonoBehaviour {
 	} }
 
 	protected FavoritesBlock currentItem { get {
-		int curIndex = ( currentBlockIndex );
-		return blocks[ curIndex ];
+		return blocks[ currentBlockIndex ];
 	} }
 
 	public void MoveForward() {
@@ -185,7 +183,7 @@ public class FavoritesManager : MonoBehaviour {
 		float newX = width;
 		// Duration scales with the distance left, so after a drag of half a width the move takes
 		// half of moveTime.
-		float moveTimeCurrent = ( newX - Mathf.Abs( content.transform.localPosition.x ) ) * 1.0f / newX * 1.0f * moveTime;
+		float moveTimeCurrent = ( newX - Mathf.Abs( content.transform.localPosition.x ) ) / newX * moveTime;
 		content.DOLocalMoveX( -newX, moveTimeCurrent, true ).OnComplete( OnMoveCompleted );
 		currentItem.UnshadowItems();
 		// The block that falls out behind is refilled with the page after the new next block,
@@ -204,7 +202,7 @@ public class FavoritesManager : MonoBehaviour {
 		}
 
 		float newX = width;
-		float moveTimeCurrent = ( newX - Mathf.Abs( content.transform.localPosition.x * 1.0f ) ) / newX * moveTime;
+		float moveTimeCurrent = ( newX - Mathf.Abs( content.transform.localPosition.x ) ) / newX * moveTime;
 		content.DOLocalMoveX( newX, moveTimeCurrent, true ).OnComplete( OnMoveCompleted );
 		nextItem.InitWithPage( GetPage( prevItem.pageNumber - 1 ) );
 		currentBlockIndex = ( currentBlockIndex - 1 ) % blocks.Length;
@@ -219,7 +217,7 @@ public class FavoritesManager : MonoBehaviour {
 		}
 	
 		float newX = 0;
-		float moveTimeCurrent = Mathf.Abs( content.transform.localPosition.x * 1.0f ) / width * moveTime;
+		float moveTimeCurrent = Mathf.Abs( content.transform.localPosition.x ) / width * moveTime;
 		content.DOLocalMoveX( newX, moveTimeCurrent, true ).OnComplete( OnMoveCompleted );
 	}
 

@@ -118,7 +118,7 @@ public class FriendsInviteUI : MonoBehaviour {
 		// rather than destroyed.
 		for(int i = 0; i < Mathf.Max(views.Count, friends.Length); i++) {
 			if(i >= views.Count) {
-				PlayerView pv = (PlayerView)Instantiate(prefab);
+				PlayerView pv = Instantiate(prefab);
 				pv.transform.SetParent(views[0].transform.parent);
 				pv.transform.localScale = views[0].transform.localScale;
 				pv.transform.localPosition = Vector3.zero;
@@ -157,7 +157,7 @@ public class FriendsInviteUI : MonoBehaviour {
 	}
 
 	public void OnNextPressed() {
-		gameUI.OnFriendsInvited((long[])selectedPlayerIds);
+		gameUI.OnFriendsInvited(selectedPlayerIds);
 		Hide();
 	}
 

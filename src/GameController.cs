@@ -78,9 +78,8 @@ public class GameController : MonoBehaviour
 
 		if(!exists)
 		{
-			// The new session registers itself through OnSessionJoined, so the local variable is
-			// not kept.
-			Session session = new Session(this, sessionId);
+			// The new session registers itself through OnSessionJoined, so it is not kept here.
+			new Session(this, sessionId);
 		}
 	}
 
@@ -182,12 +181,11 @@ public class GameController : MonoBehaviour
 			return;
 		}
 
-		int playedEvent = (int)GameEvent.SessionStarted;
 		Dictionary<string, object> playedEventData = new Dictionary<string, object>();
 		playedEventData.Add("sessionId", sessionId);
 		playedEventData.Add("gameMode", (int)session.data.mode);
 		playedEventData.Add("friendly", session.isFriendly);
-		EventManager.OnEvent((GameEvent)playedEvent, playedEventData, session.data.mode.ToString());
+		EventManager.OnEvent(GameEvent.SessionStarted, playedEventData, session.data.mode.ToString());
 	}
 
 	public void CheckSessionInfo(long sessionId, ValueChangedCallback callback)

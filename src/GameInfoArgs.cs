@@ -56,7 +56,7 @@ public class GameInfoArgs : NetworkEventArgs
         // Players arrive as a JSON array inside an escaped string; backslashes and outer quotes
         // are removed, then it is wrapped as {"items":[...]} so the array can be read by key.
         playersString = playersString.Replace("\\", string.Empty);
-        playersString = playersString.Trim(new char[] { '"', '"' });
+        playersString = playersString.Trim('"');
         playersString = "{\"items\":" + playersString + "}";
         JSON json = new JSON();
         json.serialized = playersString;
@@ -222,7 +222,7 @@ public class GameInfoArgs : NetworkEventArgs
                 if (players[j].profileId == profileId)
                 {
                     // Only a status of 1 counts as connected.
-                    players[j].isConnected = status == 1 ? true : false;
+                    players[j].isConnected = status == 1;
                 }
             }
         }

@@ -29,7 +29,7 @@ public class ImageManager {
 		// Capitalises the first letter after a dash; the loop has no bound and throws if no match
 		// exists.
 		while(!found) {
-			if(d[i] == 0x2d && d[i+1] == 'd') {
+			if(d[i] == '-' && d[i+1] == 'd') {
 				found = true;
 				d[i+1] = (byte)'D';
 			}
@@ -55,14 +55,14 @@ public class ImageManager {
 		// plus 4 bytes, then swaps the two header lines around their two-byte separator.
 		while(first == 0 || second == 0 || last == 0) {
 			if(first == 0) {
-				if(d[i] == (byte)'C' && d[i+1] == (byte)'o' && d[i+2] == (byte)'n' && d[i+3] == (byte)'t' && d[i+4] == (byte)'e' && d[i+5] == (byte)'n' && d[i+6] == (byte)'t') {
+				if(d[i] == 'C' && d[i+1] == 'o' && d[i+2] == 'n' && d[i+3] == 't' && d[i+4] == 'e' && d[i+5] == 'n' && d[i+6] == 't') {
 					first = i;
 				}
 			} else if(second == 0) {
-				if(d[i] == (byte)'C' && d[i+1] == (byte)'o' && d[i+2] == (byte)'n' && d[i+3] == (byte)'t' && d[i+4] == (byte)'e' && d[i+5] == (byte)'n' && d[i+6] == (byte)'t') {
+				if(d[i] == 'C' && d[i+1] == 'o' && d[i+2] == 'n' && d[i+3] == 't' && d[i+4] == 'e' && d[i+5] == 'n' && d[i+6] == 't') {
 					second = i;
 				}
-			} else if(d[i] == (byte)'p' && d[i+1] == (byte)'n' && d[i+2] == (byte)'g') {
+			} else if(d[i] == 'p' && d[i+1] == 'n' && d[i+2] == 'g') {
 				last = i + 4;
 			}
 

@@ -120,15 +120,14 @@ public class JudgeRoundManager : RoundManager
 			gameplay.hand.canDragCards = false;
 			gameplay.hand.canShowLikePanel = true;
 
-			const int ev = (int) GameEvent.CardJudged;
-			var data = new Dictionary<string, System.Object>();
+			var data = new Dictionary<string, object>();
 
 			data.Add("cardId", answerId);
 			data.Add("deckId", TextsDatabase.GetDeckId(answerId));
 			data.Add("isQuestion", gameplay.isReverseMode);
 			data.Add("timeRemaining", gameplay.sessionTimer.timeRemaining);
 
-			EventManager.OnEvent((GameEvent) ev, data, answerId.ToString());
+			EventManager.OnEvent(GameEvent.CardJudged, data, answerId.ToString());
 		}
 	}
 

@@ -127,15 +127,14 @@ public class PlayerRoundManager : RoundManager
 
 			gameplay.PlayAnswer(answerId, roundNumber);
 
-			const int ev = (int) GameEvent.CardPlayed;
-			var data = new Dictionary<string, System.Object>();
+			var data = new Dictionary<string, object>();
 
 			data.Add("cardId", answerId);
 			data.Add("deckId", TextsDatabase.GetDeckId(answerId));
 			data.Add("isQuestion", gameplay.isReverseMode);
 			data.Add("timeRemaining", gameplay.sessionTimer.timeRemaining);
 
-			EventManager.OnEvent((GameEvent) ev, data, answerId.ToString());
+			EventManager.OnEvent(GameEvent.CardPlayed, data, answerId.ToString());
 		}
 	}
 

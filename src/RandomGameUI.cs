@@ -122,7 +122,7 @@ public class RandomGameUI : BoxUI
         }
         else
         {
-            DelayManager.RunActionWithDelay(new DelayAction(delegate { AddPlayers(playerIds); }), 0.4f);
+            DelayManager.RunActionWithDelay(delegate { AddPlayers(playerIds); }, 0.4f);
         }
     }
 

@@ -71,8 +71,8 @@ public class RoundManager
 		if (gameplay.hand.isTransitionInProgress)
 		{
 			Logger.LogWarning("Wait for transition to end");
-			DelayManager.instance.StartCoroutine( WaitForTransitionCoroutine(new DelayAction(() => gameplay.OnRoundInfoChanged(
-				roundNumber))) );
+			DelayManager.instance.StartCoroutine( WaitForTransitionCoroutine(() => gameplay.OnRoundInfoChanged(
+				roundNumber)) );
 			return;
 		}
 		
@@ -123,7 +123,7 @@ public class RoundManager
 		if (gameplay.hand.isTransitionInProgress)
 		{
 			DelayManager.instance.StartCoroutine(
-				WaitForTransitionCoroutine(new DelayAction(() => gameplay.OnRoundInfoChanged(this.roundNumber)))
+				WaitForTransitionCoroutine(() => gameplay.OnRoundInfoChanged(this.roundNumber))
 			);
 		}
 	}

@@ -86,7 +86,7 @@ public class ScreenCapturer : MonoBehaviour
         WebCamTexture webcam = cameraController.activeCameraTexture;
         // Any non-zero rotation angle triggers rotation. An angle of 90 uses the CCW rotation, and
         // every other angle uses CW.
-        bool rotate = !(webcam.videoRotationAngle == 0);
+        bool rotate = webcam.videoRotationAngle != 0;
         bool cw = webcam.videoRotationAngle == 90;
         // Flipping happens only when the feed is not already vertically mirrored.
         bool flip = !webcam.videoVerticallyMirrored;

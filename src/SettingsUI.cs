@@ -42,7 +42,7 @@ public class SettingsUI : BoxUI
         if (PlayerPrefs.HasKey("settings_sound"))
         {
             // Sound and notifications default to on when no preference has been stored.
-            soundsToggle.isOn = PlayerPrefs.GetInt("settings_sound") == 1 ? true : false;
+            soundsToggle.isOn = PlayerPrefs.GetInt("settings_sound") == 1;
         }
         else
         {
@@ -54,7 +54,7 @@ public class SettingsUI : BoxUI
         if (PlayerPrefs.HasKey("settings_notifications"))
         {
 
-            notificationsToggle.isOn = PlayerPrefs.GetInt("settings_notifications") == 1 ? true : false;
+            notificationsToggle.isOn = PlayerPrefs.GetInt("settings_notifications") == 1;
         }
         else
         {
@@ -64,13 +64,13 @@ public class SettingsUI : BoxUI
         //SETTING FACEBOOK
         if (PlayerPrefs.HasKey("settings_facebook"))
         {
-            facebookToggle.isOn = PlayerPrefs.GetInt("settings_facebook") == 1 ? true : false;
+            facebookToggle.isOn = PlayerPrefs.GetInt("settings_facebook") == 1;
         }
         else
         {
             // With no stored preference, the toggle mirrors the stored Facebook authorization
             // flag.
-            facebookToggle.isOn = PlayerPrefs.GetInt("fb_authorized") == 1 ? true : false;
+            facebookToggle.isOn = PlayerPrefs.GetInt("fb_authorized") == 1;
         }
 
         // The restore purchases block is shown only on iPhone.

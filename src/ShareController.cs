@@ -29,11 +29,10 @@ public class ShareController : MonoBehaviour
     public static void Share(long question, long answer, string player)
     {
         Logger.Log("I SHARE " + new FavoritesEntry(question, answer) + " ; " + question + " / " + answer);
-        int eventType = (int)GameEvent.ItemShared;
-        Dictionary<string, object> moreDetailedEvent = new Dictionary<string, object>();
-        moreDetailedEvent.Add("questionId", question);
-        moreDetailedEvent.Add("answerId", answer);
-        EventManager.OnEvent((GameEvent)eventType, moreDetailedEvent, question + ":" + answer);
+        Dictionary<string, object> parameters = new Dictionary<string, object>();
+        parameters.Add("questionId", question);
+        parameters.Add("answerId", answer);
+        EventManager.OnEvent(GameEvent.ItemShared, parameters, question + ":" + answer);
 
         instance.StartCoroutine(instance.shareCoroutine(question, answer, player));
     }

@@ -8,16 +8,16 @@ public class ShopBoxUI : BoxUI
 
     protected Dictionary<float, float> shopPositionY = new Dictionary<float, float>()
     {
-        { 1.3333334f, -55},
+        { 4f / 3f, -55},
         { 1.5f, -60},
-        { 1.7777778f, -60 },
+        { 16f / 9f, -60 },
     };
 
     protected Dictionary<float, float> shopHeight = new Dictionary<float, float>()
     {
-        { 1.3333334f, 600},
+        { 4f / 3f, 600},
         { 1.5f, 700},
-        { 1.7777778f, 840},
+        { 16f / 9f, 840},
     };
 
     public override void Init(LobbyUI box)
