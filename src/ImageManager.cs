@@ -21,17 +21,17 @@ public class ImageManager {
 		form.AddBinaryData("upload", payload, "MYSCREENSHOTISAMAZING.png", "image/png");
 
 		// Drops the first two bytes, the leading dashes of the opening boundary line.
-		byte[] d = new byte[form.data.Length - 2];
-		Array.Copy(form.data, 2, d, 0, d.Length);
+		byte[] body = new byte[form.data.Length - 2];
+		Array.Copy(form.data, 2, body, 0, body.Length);
 
 		bool found = false;
 		int i = 0;
 		// Capitalises the first letter after a dash; the loop has no bound and throws if no match
 		// exists.
 		while(!found) {
-			if(d[i] == '-' && d[i+1] == 'd') {
+			if(body[i] == '-' && body[i+1] == 'd') {
 				found = true;
-				d[i+1] = (byte)'D';
+				body[i+1] = (byte)'D';
 			}
 			i++;
 		}
@@ -55,30 +55,30 @@ public class ImageManager {
 		// plus 4 bytes, then swaps the two header lines around their two-byte separator.
 		while(first == 0 || second == 0 || last == 0) {
 			if(first == 0) {
-				if(d[i] == 'C' && d[i+1] == 'o' && d[i+2] == 'n' && d[i+3] == 't' && d[i+4] == 'e' && d[i+5] == 'n' && d[i+6] == 't') {
+				if(body[i] == 'C' && body[i+1] == 'o' && body[i+2] == 'n' && body[i+3] == 't' && body[i+4] == 'e' && body[i+5] == 'n' && body[i+6] == 't') {
 					first = i;
 				}
 			} else if(second == 0) {
-				if(d[i] == 'C' && d[i+1] == 'o' && d[i+2] == 'n' && d[i+3] == 't' && d[i+4] == 'e' && d[i+5] == 'n' && d[i+6] == 't') {
+				if(body[i] == 'C' && body[i+1] == 'o' && body[i+2] == 'n' && body[i+3] == 't' && body[i+4] == 'e' && body[i+5] == 'n' && body[i+6] == 't') {
 					second = i;
 				}
-			} else if(d[i] == 'p' && d[i+1] == 'n' && d[i+2] == 'g') {
+			} else if(body[i] == 'p' && body[i+1] == 'n' && body[i+2] == 'g') {
 				last = i + 4;
 			}
 
 			i++;
 		}
 
-		byte[] t1 = new byte[second - 2 - first];
-		Array.Copy(d, first, t1, 0, t1.Length);
-		byte[] tx = new byte[2];
-		Array.Copy(d, second - 2, tx, 0, tx.Length);
-		byte[] t2 = new byte[last - second];
-		Array.Copy(d, second, t2, 0, t2.Length);
+		byte[] firstHeader = new byte[second - 2 - first];
+		Array.Copy(body, first, firstHeader, 0, firstHeader.Length);
+		byte[] separator = new byte[2];
+		Array.Copy(body, second - 2, separator, 0, separator.Length);
+		byte[] secondHeader = new byte[last - second];
+		Array.Copy(body, second, secondHeader, 0, secondHeader.Length);
 
-		Array.Copy(t2, 0, d, first, t2.Length);
-		Array.Copy(tx, 0, d, first + t2.Length, 2);
-		Array.Copy(t1, 0, d, first + t2.Length + 2, t1.Length);
+		Array.Copy(secondHeader, 0, body, first, secondHeader.Length);
+		Array.Copy(separator, 0, body, first + secondHeader.Length, 2);
+		Array.Copy(firstHeader, 0, body, first + secondHeader.Length + 2, firstHeader.Length);
 
 		Dictionary<string, string> headers = new Dictionary<string, string>();
 		foreach(KeyValuePair<string, string> entry in form.headers) {
@@ -90,17 +90,17 @@ public class ImageManager {
 		headers.Add("Connection", "keep-alive");
 		headers.Add("Accept-Encoding", "gzip, deflate");
 
-		WWW www = new WWW(url, d, headers);
+		WWW www = new WWW(url, body, headers);
 		yield return www;
 		Logger.Log("UPLOADING FINISHED");
 
 		float size = 0f;
 		string imageUrl = string.Empty;
 		if(www.error == null) {
-			JSON j = new JSON();
-			j.serialized = www.text;
-			imageUrl = j.ToJSON("data").ToString("img_url");
-			size = j.ToJSON("data").ToFloat("img_width");
+			JSON reply = new JSON();
+			reply.serialized = www.text;
+			imageUrl = reply.ToJSON("data").ToString("img_url");
+			size = reply.ToJSON("data").ToFloat("img_width");
 		}
 
 		// Any failure or width mismatch restarts the upload with the same payload a second later, up

@@ -40,8 +40,8 @@ public class InviteManager
     /// </summary>
     public void OnInviteSessionInfoReceived(NetworkEventArgs a)
     {
-        SessionDataArgs sd = a as SessionDataArgs;
-        if (sd == null)
+        SessionDataArgs sessionData = a as SessionDataArgs;
+        if (sessionData == null)
         {
             Logger.LogError("Invalid args : check session data");
             return;
@@ -49,16 +49,16 @@ public class InviteManager
 
         // Sessions with a nonzero status are dropped from the list; the rest record their first
         // player as the inviter.
-        if (invitations.ContainsKey(sd.sessionId))
+        if (invitations.ContainsKey(sessionData.sessionId))
         {
-            if (sd.status != 0)
+            if (sessionData.status != 0)
             {
-                invitations.Remove(sd.sessionId);
+                invitations.Remove(sessionData.sessionId);
             }
             else
             {
-                invitations[sd.sessionId].inviteId = sd.players[0];
-                invitations[sd.sessionId].wasChecked = true;
+                invitations[sessionData.sessionId].inviterId = sessionData.players[0];
+                invitations[sessionData.sessionId].wasChecked = true;
             }
         }
 
@@ -85,13 +85,13 @@ public class InviteManager
         // If every invite was removed, minSession stays -1 and no popup is requested.
         if (allChecked && minSession >= 0)
         {
-            Logger.Log("Get profile datasync " + invitations[minSession].inviteId);
+            Logger.Log("Get profile datasync " + invitations[minSession].inviterId);
             // The inviter's profile is loaded first so the popup can show their name.
-            ProfileDatabase.GetProfileDataAsync(invitations[minSession].inviteId, () => 
+            ProfileDatabase.GetProfileDataAsync(invitations[minSession].inviterId, () => 
             {
                 // A refetch may have cleared the list meanwhile; it checks the invite again.
                 if (invitations.ContainsKey(minSession))
-                    ShowInvitationMessage(invitations[minSession].sessionId, invitations[minSession].inviteId);
+                    ShowInvitationMessage(invitations[minSession].sessionId, invitations[minSession].inviterId);
             });
         }
     }
@@ -127,8 +127,8 @@ public class InviteManager
     /// </summary>
     public void OnFriendGameInvitesReceived(NetworkEventArgs a)
     {
-        StringValueArgs sva = a as StringValueArgs;
-        if (sva == null)
+        StringValueArgs reply = a as StringValueArgs;
+        if (reply == null)
         {
             Logger.LogError("Invalid args : friend invites");
             return;
@@ -142,21 +142,21 @@ public class InviteManager
 
         // Brackets, quotes and backslashes are stripped so "[\"12\",\"34\"]" becomes "12,34"
         // before splitting.
-        string longsStr = sva.val.Replace("[", string.Empty);
-        longsStr = longsStr.Replace("]", string.Empty);
-        longsStr = longsStr.Replace("\"", string.Empty);
-        longsStr = longsStr.Replace("\\", string.Empty);
-        string[] longsArr = longsStr.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+        string idsText = reply.val.Replace("[", string.Empty);
+        idsText = idsText.Replace("]", string.Empty);
+        idsText = idsText.Replace("\"", string.Empty);
+        idsText = idsText.Replace("\\", string.Empty);
+        string[] ids = idsText.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
         // An empty split keeps the stripped string as one entry; it then fails to parse and
         // nothing is added.
-        if (longsArr.Length == 0)
+        if (ids.Length == 0)
         {
-            longsArr = new string[]{ longsStr };
+            ids = new string[]{ idsText };
         }
-        for (int i = 0; i < longsArr.Length; i++)
+        for (int i = 0; i < ids.Length; i++)
         {
             long session = -1;
-            if (long.TryParse(longsArr[i], out session))
+            if (long.TryParse(ids[i], out session))
             {
                 // The session info request goes out before the entry is added; if the reply came
                 // back synchronously, it would find no entry to update.
@@ -174,8 +174,8 @@ public class InviteManager
 
     public void OnFriendGameInviteAccepted(NetworkEventArgs a)
     {
-        StringValueArgs sva = a as StringValueArgs;
-        if (sva == null)
+        StringValueArgs reply = a as StringValueArgs;
+        if (reply == null)
         {
             Logger.LogError("Invalid args : friend invites");
             return;
@@ -189,13 +189,13 @@ public class InviteManager
     protected class FriendInvitation
     {
         public long sessionId;
-        public long inviteId;
+        public long inviterId;
         public bool wasChecked;
 
         public FriendInvitation(long session, long inviter)
         {
             sessionId = session;
-            inviteId = inviter;
+            inviterId = inviter;
             wasChecked = false;
         }
     }

@@ -111,12 +111,12 @@ public void Init(ValueChangedCallback onConnectedToServer)
 
 protected void OnSocketMessageReceived(string message)
 {
-	JSON val = new JSON();
-	val.serialized = message;
-	string responseMessage = val.ToString("response_message");
+	JSON json = new JSON();
+	json.serialized = message;
+	string responseMessage = json.ToString("response_message");
 	SocketEvent msgEvent = GetEventFromMessage(responseMessage);
-	string sessionMeta = val.ToString("your_game_session_id");
-	long sessionId = sessionMeta == "null" ? -1 : val.ToLong("your_game_session_id");
+	string sessionMeta = json.ToString("your_game_session_id");
+	long sessionId = sessionMeta == "null" ? -1 : json.ToLong("your_game_session_id");
 	long roundNumber = -1;
 	switch (msgEvent)
 	{
@@ -133,10 +133,10 @@ protected void OnSocketMessageReceived(string message)
 			InvokeCallbackForEvent(SocketEventCallback.OnSessionDataChanged, new SessionDataArgs(sessionId, new long[0], SessionStatus.Waiting));
 			break;
 		case SocketEvent.JoinedSession:
-			InvokeCallbackForEvent(SocketEventCallback.OnSessionDataChanged, new SessionDataArgs(sessionId, val.ToArray<long>("players_list"), SessionStatus.Waiting));
+			InvokeCallbackForEvent(SocketEventCallback.OnSessionDataChanged, new SessionDataArgs(sessionId, json.ToArray<long>("players_list"), SessionStatus.Waiting));
 			break;
 		case SocketEvent.PlayerListUpdated:
-			InvokeCallbackForEvent(SocketEventCallback.OnSessionDataChanged, new SessionDataArgs(-1, val.ToArray<long>("players_list"), SessionStatus.Waiting));
+			InvokeCallbackForEvent(SocketEventCallback.OnSessionDataChanged, new SessionDataArgs(-1, json.ToArray<long>("players_list"), SessionStatus.Waiting));
 			break;
 		case SocketEvent.AreadyConnected:
 			GetSessionInfo(sessionId, GetCallbackForEvent(SocketEventCallback.OnSessionDataChanged));
