@@ -292,9 +292,9 @@ public class AdmobController : MonoBehaviour {
 
     public static void ShowRewarded() {
         Logger.Log("Try to show rewarded", LoggingType.Regular);
-        RewardBasedVideoAd instance = RewardBasedVideoAd.Instance;
-        if (instance.IsLoaded()) {
-            instance.Show();
+        RewardBasedVideoAd rewardedAd = RewardBasedVideoAd.Instance;
+        if (rewardedAd.IsLoaded()) {
+            rewardedAd.Show();
         }
     }
 
@@ -339,11 +339,11 @@ public class AdmobController : MonoBehaviour {
         }
 
         RequestRewardedAd();
-        var load = RewardBasedVideoAd.Instance;
+        var rewardedAd = RewardBasedVideoAd.Instance;
 
         // Handlers attach to the shared RewardBasedVideoAd once, after the first load request.
-        load.OnAdLoaded += HandleRewardBasedVideoLoaded;
-        load.OnAdRewarded += HandleRewardBasedVideoRewarded;
+        rewardedAd.OnAdLoaded += HandleRewardBasedVideoLoaded;
+        rewardedAd.OnAdRewarded += HandleRewardBasedVideoRewarded;
     }
 
     public void HandleRewardBasedVideoRewarded(object sender, Reward args) {

@@ -31,11 +31,11 @@ public class BoxUI : MonoBehaviour
         key = GetNearestKey(ratio);
         // These defaults are overwritten by TryGetValue, which writes 0 on a miss; the key always
         // comes from canvasScale, so labelY must hold the same keys.
-        float ordinat = -100;
-        labelY.TryGetValue(key, out ordinat);
+        float headerY = -100;
+        labelY.TryGetValue(key, out headerY);
         if (header != null)
         {
-            header.anchoredPosition = new Vector3(0, ordinat);
+            header.anchoredPosition = new Vector3(0, headerY);
         }
         float scale = 0.001f;
         canvasScale.TryGetValue(key, out scale);

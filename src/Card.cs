@@ -9,7 +9,7 @@ using DG.Tweening;
 /// </summary>
 public class Card : MonoBehaviour
 {
-    public Transform flipOrigin; //точка вращения
+    public Transform flipOrigin; // pivot of the flip rotation
     public Canvas textCanvas;
     public Text caption;
     public SpriteRenderer front;

@@ -86,10 +86,10 @@ public class CardTransform : MonoBehaviour
     public void MoveAround(float speedFactor = 1f, TweenCallback callback = null)
     {
         root.DOKill();
-        Tweener a = root.DOLocalRotate(new Vector3(0, 0, hand.invisibelAngle), AnimationManager.CardHideTime).SetEase(Ease.InBack);
+        Tweener tween = root.DOLocalRotate(new Vector3(0, 0, hand.invisibelAngle), AnimationManager.CardHideTime).SetEase(Ease.InBack);
         if (callback != null)
         {
-            a.OnComplete(callback);
+            tween.OnComplete(callback);
         }
     }
 
@@ -98,9 +98,9 @@ public class CardTransform : MonoBehaviour
     /// </summary>
     public void MoveBackAround(float speedFactor = 1f)
     {
-        Tweener a = root.DOLocalRotate(_angle, AnimationManager.CardShowTime).SetEase(Ease.OutBack);
-        a.easeOvershootOrAmplitude = 1f;
-        a.OnComplete(card.EndDealing);
+        Tweener tween = root.DOLocalRotate(_angle, AnimationManager.CardShowTime).SetEase(Ease.OutBack);
+        tween.easeOvershootOrAmplitude = 1f;
+        tween.OnComplete(card.EndDealing);
     }
 
 }

@@ -132,10 +132,10 @@ public class DraggableCard : DraggableObject
 
     public override bool OverlapDraggableObject(DraggableObject other)
     {
-        DraggableArea other2 = other as DraggableArea;
-        if (other2 != null && other2.card == null)
+        DraggableArea area = other as DraggableArea;
+        if (area != null && area.card == null)
         {
-            currentArea = other2;
+            currentArea = area;
             return true;
         }
         return false;

@@ -103,10 +103,10 @@ public class FavoritesItem : MonoBehaviour {
 	public void Hide() {
 		var layoutEase = Ease.InCubic;
 		transform.DOScale( Vector3.zero, hideTime ).SetEase( layoutEase ).OnComplete( OnHideComplete );
-		var paddingA = new RectOffset( 20, 20, 0, 0 );
-		var paddingB = new RectOffset( 0, 0, 0, 0 );
-		DOTween.To( () => innerGroup.padding, x => innerGroup.padding = x, paddingA, hideTime ).SetEase( layoutEase );
-		DOTween.To( () => outerGroup.padding, x => outerGroup.padding = x, paddingB, hideTime ).SetEase( layoutEase );
+		var innerPadding = new RectOffset( 20, 20, 0, 0 );
+		var outerPadding = new RectOffset( 0, 0, 0, 0 );
+		DOTween.To( () => innerGroup.padding, x => innerGroup.padding = x, innerPadding, hideTime ).SetEase( layoutEase );
+		DOTween.To( () => outerGroup.padding, x => outerGroup.padding = x, outerPadding, hideTime ).SetEase( layoutEase );
 		// Seeds the dynamic element with the current height before the static element is disabled,
 		// so the tween starts from the real size rather than zero.
 		dynamicLayoutElement.preferredHeight = ( transform as RectTransform ).sizeDelta.y;
@@ -187,11 +187,11 @@ public class FavoritesItem : MonoBehaviour {
 		int cursorIndex = 0;
 		// Runs one step past lastChar so the final line is always closed; indexes past the array
 		// reuse the last character.
-		for( int linkInfoIndex = firstChar + 1; linkInfoIndex <= lastChar + 1; linkInfoIndex++ ) {
+		for( int charIndex = firstChar + 1; charIndex <= lastChar + 1; charIndex++ ) {
 			UICharInfo charInfo;
 			
-			if( linkInfoIndex < myText.cachedTextGenerator.GetCharactersArray().Length ) {
-				charInfo = myText.cachedTextGenerator.GetCharactersArray()[ linkInfoIndex ];
+			if( charIndex < myText.cachedTextGenerator.GetCharactersArray().Length ) {
+				charInfo = myText.cachedTextGenerator.GetCharactersArray()[ charIndex ];
 			} else {
 				charInfo = myText.cachedTextGenerator.GetCharactersArray()[ myText.cachedTextGenerator.GetCharactersArray().Length - 1 ];
 			}
@@ -199,7 +199,7 @@ public class FavoritesItem : MonoBehaviour {
 			Vector2 nextPos = charInfo.cursorPos;
 			// A change in y means the answer wrapped to a new line, so the segment gathered so far
 			// becomes one cursor.
-			if( ( nextPos.y != lineEnd.y ) || ( linkInfoIndex == ( lastChar + 1 ) ) ) {
+			if( ( nextPos.y != lineEnd.y ) || ( charIndex == ( lastChar + 1 ) ) ) {
 				RectTransform cursor;
 				// Cursors are pooled: new ones are made only when more lines are needed than ever
 				// before, and surplus ones are disabled after the loop.

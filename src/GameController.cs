@@ -681,10 +681,10 @@ public class GameController : MonoBehaviour
 		for(int i = 0; i < e.vals.Length; i++)
 		{
 			Server.instance.GetProfileIdByFacebook(e.vals[i], changedValue => {
-				LongValueArgs a1 = changedValue as LongValueArgs;
-				if(a1 != null)
+				LongValueArgs friendId = changedValue as LongValueArgs;
+				if(friendId != null)
 				{
-					ProfileDatabase.AddFacebookFriend(a1.val);
+					ProfileDatabase.AddFacebookFriend(friendId.val);
 				}
 			});
 		}

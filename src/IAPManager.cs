@@ -67,15 +67,15 @@ public class IAPManager : IStoreListener
     {
         Product product = null;
 
-        foreach (Product all in controller.products.all)
+        foreach (Product candidate in controller.products.all)
         {
-            Logger.Log(all.definition.id, LoggingType.Regular);
+            Logger.Log(candidate.definition.id, LoggingType.Regular);
 
-            if (all.definition.id == purchaseId)
+            if (candidate.definition.id == purchaseId)
             {
-                Logger.Log("Found " + all.definition.id, LoggingType.Regular);
+                Logger.Log("Found " + candidate.definition.id, LoggingType.Regular);
 
-                product = all;
+                product = candidate;
             }
         }
 
@@ -89,15 +89,15 @@ public class IAPManager : IStoreListener
         }
     }
 
-    public void OnPurchaseFailed(Product i, PurchaseFailureReason p)
+    public void OnPurchaseFailed(Product product, PurchaseFailureReason reason)
     {
-        Logger.Log("Purchase failed " + i.definition.id + " because " + p, LoggingType.Regular);
+        Logger.Log("Purchase failed " + product.definition.id + " because " + reason, LoggingType.Regular);
 
-        if (p == PurchaseFailureReason.DuplicateTransaction)
+        if (reason == PurchaseFailureReason.DuplicateTransaction)
         {
             if (purchaseCompleteCallback != null && requestedPurchaseId != string.Empty)
             {
-                purchaseCompleteCallback(new StringValueArgs(i.definition.id));
+                purchaseCompleteCallback(new StringValueArgs(product.definition.id));
             }
         }
     }

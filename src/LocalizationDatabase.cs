@@ -127,8 +127,8 @@ public class LocalizationDatabase : MonoBehaviour
                         string newText = string.Format("_({0})_", count);
                         count++;
 
-                        // The map goes from placeholder to text without its quotes, so the
-                        // Trim('"') at line 150 and this lookup agree on the form of the key.
+                        // The map goes from placeholder to text without its quotes, so the Trim('"') in
+                        // the token loop below and this lookup agree on the form of the key.
                         escapeMap.Add(newText.Trim('"'), original.Trim('"'));
                     }
                 }

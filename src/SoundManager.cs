@@ -224,25 +224,25 @@ public class SoundManager : MonoBehaviour
     /// </summary>
     protected AudioSource GetFreeSource()
     {
-        AudioSource _source = null;
+        AudioSource freeSource = null;
         foreach (AudioSource s in sources)
         {
             if (!s.isPlaying)
             {
-                _source = s;
+                freeSource = s;
                 break;
             }
         }
 
-        if (_source == null)
+        if (freeSource == null)
         {
-            _source = gameObject.AddComponent<AudioSource>();
-            _source.playOnAwake = false;
-            _source.Stop();
-            sources.Add(_source);
+            freeSource = gameObject.AddComponent<AudioSource>();
+            freeSource.playOnAwake = false;
+            freeSource.Stop();
+            sources.Add(freeSource);
         }
 
-        return _source;
+        return freeSource;
     }
 
     /// <summary>

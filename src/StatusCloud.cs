@@ -3,7 +3,7 @@ using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 
-//пингующее облачко с мячиками, стоящее над местом игрока 
+// The pinging cloud of dots that stands over a player's seat.
 public class StatusCloud : MonoBehaviour
 {
     /// <summary>

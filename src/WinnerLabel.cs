@@ -47,9 +47,9 @@ public class WinnerLabel : MonoBehaviour
         float screenRatio = (Screen.height * 1f) / Screen.width;
         float nearestKey = this.GetNearestKey(screenRatio);
         // Scale 1 is used if no key matches.
-        float tempscale = 1;
-        this.blockScale.TryGetValue(nearestKey, out tempscale);
-        this.scale = Vector3.one * tempscale;
+        float nearestScale = 1;
+        this.blockScale.TryGetValue(nearestKey, out nearestScale);
+        this.scale = Vector3.one * nearestScale;
 
         this.leftGoat.enabled = !round;
         this.rightFoat.enabled = !round;
