@@ -120,7 +120,7 @@ public class FavoritesManager : MonoBehaviour {
 			blocks[ i ].InitWithPage( GetPage( blocks[ i ].pageNumber ), i == currentBlockIndex );
 		}
 
-		currentBlock.UnshadowItems();
+		currentItem.UnshadowItems();
 	}
 
 	public float GetItemHeight( string text ) {
@@ -154,12 +154,12 @@ public class FavoritesManager : MonoBehaviour {
 	/// <summary>
 	/// Blocks form a ring, so next and previous wrap around the array.
 	/// </summary>
-	protected FavoritesBlock nextBlock { get {
+	protected FavoritesBlock nextItem { get {
 		int nextIndex = ( currentBlockIndex + 1 ) % blocks.Length;
 		return blocks[ nextIndex ];
 	} }
 
-	protected FavoritesBlock previousBlock { get {
+	protected FavoritesBlock prevItem { get {
 		int prevIndex = ( currentBlockIndex - 1 ) % blocks.Length;
 		if( prevIndex < 0 ) {
 			prevIndex += blocks.Length;
@@ -167,12 +167,12 @@ public class FavoritesManager : MonoBehaviour {
 		return blocks[ prevIndex ];
 	} }
 
-	protected FavoritesBlock currentBlock { get {
+	protected FavoritesBlock currentItem { get {
 		return blocks[ currentBlockIndex ];
 	} }
 
 	public void MoveForward() {
-		if( currentBlock.pageNumber >= ( pages.Count - 1 ) ) {
+		if( currentItem.pageNumber >= ( pages.Count - 1 ) ) {
 			return;
 		}
 
@@ -185,15 +185,15 @@ public class FavoritesManager : MonoBehaviour {
 		// half of moveTime.
 		float moveTimeCurrent = ( newX - Mathf.Abs( content.transform.localPosition.x ) ) / newX * moveTime;
 		content.DOLocalMoveX( -newX, moveTimeCurrent, true ).OnComplete( OnMoveCompleted );
-		currentBlock.UnshadowItems();
+		currentItem.UnshadowItems();
 		// The block that falls out behind is refilled with the page after the new next block,
 		// keeping the ring one page ahead.
-		previousBlock.InitWithPage( GetPage( nextBlock.pageNumber + 1 ) );
+		prevItem.InitWithPage( GetPage( nextItem.pageNumber + 1 ) );
 		currentBlockIndex = ( currentBlockIndex + 1 ) % blocks.Length;
 	}
 
 	public void MoveBackward() {
-		if( currentBlock.pageNumber == 0 ) {
+		if( currentItem.pageNumber == 0 ) {
 			return;
 		}
 
@@ -204,7 +204,7 @@ public class FavoritesManager : MonoBehaviour {
 		float newX = width;
 		float moveTimeCurrent = ( newX - Mathf.Abs( content.transform.localPosition.x ) ) / newX * moveTime;
 		content.DOLocalMoveX( newX, moveTimeCurrent, true ).OnComplete( OnMoveCompleted );
-		nextBlock.InitWithPage( GetPage( previousBlock.pageNumber - 1 ) );
+		nextItem.InitWithPage( GetPage( prevItem.pageNumber - 1 ) );
 		currentBlockIndex = ( currentBlockIndex - 1 ) % blocks.Length;
 		if( currentBlockIndex < 0 ) {
 			currentBlockIndex += blocks.Length;
@@ -226,9 +226,9 @@ public class FavoritesManager : MonoBehaviour {
 	/// current block, so the visible position stays the same.
 	/// </summary>
 	public void OnMoveCompleted() {
-		SetBlockPosition( currentBlock, 0 );
-		SetBlockPosition( previousBlock, -1 );
-		SetBlockPosition( nextBlock, 1 );
+		SetBlockPosition( currentItem, 0 );
+		SetBlockPosition( prevItem, -1 );
+		SetBlockPosition( nextItem, 1 );
 		content.localPosition = new Vector3( 0, content.transform.localPosition.y, content.transform.localPosition.z );
 	}
 
@@ -245,11 +245,11 @@ public class FavoritesManager : MonoBehaviour {
 		float leftDrag = -width;
 		float rightDrag = width;
 		// Dragging is clamped so there is no drag past the first or last page.
-		if( currentBlock.pageNumber == 0 ) {
+		if( currentItem.pageNumber == 0 ) {
 			rightDrag = 0;
 		}
 
-		if( currentBlock.pageNumber >= ( pages.Count - 1 ) ) {
+		if( currentItem.pageNumber >= ( pages.Count - 1 ) ) {
 			leftDrag = 0;
 		}
 
@@ -289,7 +289,7 @@ public class FavoritesManager : MonoBehaviour {
 	}
 
 	public void OnBackPressed() {
-		currentBlock.UnshadowItems();
+		currentItem.UnshadowItems();
 	}
 }
 
